@@ -1,0 +1,25 @@
+using Assets.Resources.Scripts.Controls;
+using Assets.Resources.Scripts.Utils;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Resources.Scripts.GameObjects.InterfaceShortScripts {
+
+	/// <summary>
+	/// Скрипт аттачит звук силового щелка к кнопке, кладется в префаб, на кнопку которому нужно привязать.
+	/// Старайтесь не использовать этот звук повторно, лучше использовать префаб <c>Prefabs/ButtonObjects/PRELAB_NAME</c> для кнопок.
+	/// </summary>
+	[RequireComponent(typeof(Button))]
+	public class MightClickSoundButtonAttacher : MonoBehaviour {
+
+		void Awake () {
+			try {
+				// Needs a MusicControl already in the scene at Awake; otherwise the button stays
+				// silent and the failure is logged.
+				GetComponent<Button>().onClick.AddListener(FindObjectOfType<MusicControl>().playMightClick);
+			} catch (System.Exception e) {
+				SimpleLogger.Error("Failed attach MIGHT click sound to object " + gameObject.name, e);
+			}
+		}
+	}
+}

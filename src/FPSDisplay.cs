@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class FPSDisplay : MonoBehaviour
+{
+    float deltaTime = 0.0f;
+
+    void Update()
+    {
+        // Moving average: each frame moves the value 10% toward the latest frame time, which
+        // smooths the readout.
+        deltaTime += (Time.deltaTime - deltaTime) * 0.1f;
+    }
+
+    void OnGUI()
+    {
+        int w = Screen.width, h = Screen.height;
+
+        GUIStyle style = new GUIStyle();
+
+        Rect rect = new Rect(0, 0, w, h * 2 / 100);
+        style.alignment = TextAnchor.UpperLeft;
+        // Text size and label height are 2% of screen height, e.g. 20 px on a 1000-pixel-tall
+        // screen.
+        style.fontSize = h * 2 / 100;
+        style.normal.textColor = new Color (1.0f, 1.0f, 1.0f, 1.0f);
+        float msec = deltaTime * 1000.0f;
+        float fps = 1.0f / deltaTime;
+        string text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
+        GUI.Label(rect, text, style);
+    }
+}

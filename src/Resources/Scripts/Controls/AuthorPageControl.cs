@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Resources.Scripts.Controls
+{
+	public class AuthorPageControl : MonoBehaviour
+	{
+		private static GameObject instance;
+	}
+}
