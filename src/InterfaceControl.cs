@@ -446,7 +446,7 @@ public class InterfaceControl : MonoBehaviour
         }
         else if (isInfoOpened())
             tryClickButtonInfo();
-        else if (SceneControl.pausingScene == TScenes.CurrentScene)
+        else if (SceneControl.pausingScene == TScenes.QuestScene)
             BackButtonClickedInQuestAttacher.buttonBackClickedAction();
         else if (panelQuest.activeSelf)
         {

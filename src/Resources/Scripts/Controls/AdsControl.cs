@@ -31,7 +31,7 @@ namespace Resources.Scripts.Controls
 
 			var lastTime = Convert.ToDateTime(adTime);
 			var span = DateTime.Now - lastTime;
-			var sinceLastMax = Mathf.FloorToInt(span.TotalSeconds.doubleToFloat());
+			var sinceLastMax = Mathf.FloorToInt(HelpingUtil.doubleToFloat(span.TotalSeconds));
 			const int maxSec = 1200;
 
 			if (sinceLastMax >= maxSec)

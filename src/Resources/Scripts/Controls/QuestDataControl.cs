@@ -6,7 +6,7 @@ using Assets.Resources.Scripts.GameObjects;
 using Assets.Resources.Scripts.GameObjects.Enums;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.SaveLoad;
-using Assets.Resources.Scripts.SaveLoad.SaveLoader;
+using static Assets.Resources.Scripts.SaveLoad.SaveLoader;
 using Assets.Resources.Scripts.Utils;
 
 namespace Resources.Scripts.Controls

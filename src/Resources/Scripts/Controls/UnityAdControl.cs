@@ -74,7 +74,7 @@ namespace Resources.Scripts.Controls
 				{ "author", author},
 				{ "placement", placement },
 				{ "type", type },
-			}, sendToAppodeal: false);
+			}, forceSending: false);
 		}
 
 		private void HandleShowResult(ShowResult finishState)

@@ -1,7 +1,6 @@
 using System;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.Utils;
-using Assets.Resources.Scripts.Constants;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.SaveLoad;
 using EasyMobile;
@@ -9,10 +8,7 @@ using Resources.Scripts.Server.Analytics;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static Assets.Resources.Scripts.Constants.ObjectsPath;
 using static Assets.Resources.Scripts.Utils.HelpingUtil;
-using static Assets.Resources.Scripts.Constants.Localization.TerrainsLocaleDictionary;
-using static Assets.Resources.Scripts.Constants.ThreadPath;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 

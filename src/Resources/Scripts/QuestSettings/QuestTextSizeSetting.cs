@@ -1,16 +1,12 @@
 using System;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.Utils;
-using Assets.Resources.Scripts.Constants;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.SaveLoad;
 using Resources.Scripts.Server.Analytics;
 using TMPro;
 using UnityEngine;
-using static Assets.Resources.Scripts.Constants.ObjectsPath;
 using static Assets.Resources.Scripts.Utils.HelpingUtil;
-using static Assets.Resources.Scripts.Constants.Localization.TerrainsLocaleDictionary;
-using static Assets.Resources.Scripts.Constants.ThreadPath;
 using Random = UnityEngine.Random;
 
 namespace Resources.Scripts.QuestSettings

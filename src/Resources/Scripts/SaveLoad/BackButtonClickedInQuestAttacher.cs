@@ -32,12 +32,12 @@ namespace Resources.Scripts.SaveLoad
         }
 
         /// <summary>
-        /// The confirmation dialog is shown only while the main scene is paused. The settings
+        /// The confirmation dialog is shown only while the quest scene is open. The settings
         /// animator is set to showing in every case, and failures are logged rather than thrown.
         /// </summary>
         public static void buttonBackClickedAction()
         {
-            if (SceneControl.pausingScene == TScenes.MainScene)
+            if (SceneControl.pausingScene == TScenes.QuestScene)
             {
                 MessageControl.showDialog("В меню", "Вы уверены что хотите вернуться в меню и продолжить этот квест позже?\n<color=#00000085>(Прогресс квеста сохранится. Для продолжения чернила не потребуются)</color>", () =>
                 {

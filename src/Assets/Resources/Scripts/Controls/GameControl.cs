@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using Assets.Resources.Scripts.Controls;
 using Assets.Resources.Scripts.GameObjects;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
-using Assets.Resources.Scripts.GameObjects.Quests;
 using Assets.Resources.Scripts.GameObjects.ScenarioPicker;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.SaveLoad;
@@ -219,7 +218,7 @@ namespace Assets.Resources.Scripts.Controls
 
         public static void saveGameDataWithCondition()
         {
-            if (SceneControl.pausingScene == PausingSceneEnum.QUEST_MAP)
+            if (SceneControl.pausingScene == TScenes.QuestScene)
             {
                 tryToForceMqrSave();
             }

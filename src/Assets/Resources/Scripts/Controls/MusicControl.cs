@@ -1,6 +1,5 @@
 using System;
 using Assets.Resources.Scripts.Sources;
-using Resources.Scripts.UiActions.ConfirmActions;
 using UnityEngine;
 using Assets.Resources.Scripts.Utils;
 

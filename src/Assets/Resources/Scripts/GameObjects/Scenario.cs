@@ -183,7 +183,7 @@ namespace Assets.Resources.Scripts.GameObjects {
             // The story screen switches between two states; each branch sets the colour, button,
             // coming-soon flag, info panel and info button together, so a change to one branch
             // must be mirrored in the other.
-            if (!GameStaticData.isSpecialMessageRequired(name)) {
+            if (!GameStaticData.isScenarioAvailable(name)) {
                 backgroundSprite.color = COOMING_SOON_COLOR;
                 backgroudButton.interactable = false;
                 InterfaceControl.setComingSoonVisiability(true);

@@ -834,7 +834,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                                                   }, () =>
                                                   {
                                                       loadForkPointWithPrice(0, forkPoint);
-                                                  }, isGameMechanicAds: true);
+                                                  }, forceShow: true);
                                               },
                                               () =>
                                               {

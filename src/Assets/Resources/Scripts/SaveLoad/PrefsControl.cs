@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.Utils;
-using Assets.Resources.Scripts.Constants.Localization;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using UnityEngine;
 

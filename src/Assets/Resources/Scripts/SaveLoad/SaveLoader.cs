@@ -4,9 +4,7 @@ using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.MiniQuest;
 using Assets.Resources.Scripts.Sources;
-using Assets.Resources.Scripts.Updates.UpdateGame;
 using Assets.Resources.Scripts.Utils;
-using QuestOnline.Scripts.Utils;
 using Resources.Scripts.GameObjects.Enums;
 using Resources.Scripts.Updates.UpdateGame;
 using Resources.Scripts.Utils;
@@ -203,6 +201,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             InterfaceControl.loadVolumeSettings(PrefsControl.getPlayerPrefFloat(PrefsEnum.MUSIC_VOLUME),
                 PrefsControl.getPlayerPrefFloat(PrefsEnum.SOUNDS_VOLUME));
             InterfaceControl.loadPlayerPicture();
+            InterfaceControl.setPlayerNick();
             InterfaceControl.loadShowRatingUpdatesFlag();
             GameControl.loadInk(gd.inc);
             GameControl.loadTimer(gd.quit_time, gd.timer);

@@ -6,6 +6,7 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.Events;
+using LogType = Assets.Resources.Scripts.Utils.LogType;
 
 namespace Assets.Resources.Scripts.SaveLoad {
     public static class Saver {

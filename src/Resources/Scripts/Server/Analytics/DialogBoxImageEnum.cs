@@ -10,6 +10,8 @@ namespace Resources.Scripts.Server.Analytics
         TIME,
         MONEY,
         BOOKMARK,
-        EYE
+        EYE,
+        AD,
+        COLLECTIBLE
     }
 }

@@ -176,8 +176,8 @@ namespace Resources.Scripts.Updates.UpdateGame
                 {
                     if (scenario.getName() == "НА КРАЮ СВЕТА")
                     {
-                        scenario.addQuest(6, "Потерянный рай");
-                        scenario.addQuest(7, "Кира в тот день (Бонус)");
+                        scenario.addQuest(6, "Потерянный рай", 0, false, null, null, null, null, null);
+                        scenario.addQuest(7, "Кира в тот день (Бонус)", 0, false, null, null, null, null, null);
                     }
                 }
             }
@@ -203,13 +203,13 @@ namespace Resources.Scripts.Updates.UpdateGame
                 if (!isScenarioCreated)
                 {
                     var addedScenario = new Scenario("ХРОНИКИ: ЭКСПЕДИЦИЯ", 0);
-                    addedScenario.addQuest(1, "Торговый пост");
-                    addedScenario.addQuest(2, "Деревня в снегах");
-                    addedScenario.addQuest(3, "Долгая дорога");
-                    addedScenario.addQuest(4, "Рэвен Мэл");
-                    addedScenario.addQuest(5, "Тропический атолл");
-                    addedScenario.addQuest(6, "Изнанка");
-                    addedScenario.addQuest(7, "Попутного ветра");
+                    addedScenario.addQuest(1, "Торговый пост", 0, false, null, null, null, null, null);
+                    addedScenario.addQuest(2, "Деревня в снегах", 0, false, null, null, null, null, null);
+                    addedScenario.addQuest(3, "Долгая дорога", 0, false, null, null, null, null, null);
+                    addedScenario.addQuest(4, "Рэвен Мэл", 0, false, null, null, null, null, null);
+                    addedScenario.addQuest(5, "Тропический атолл", 0, false, null, null, null, null, null);
+                    addedScenario.addQuest(6, "Изнанка", 0, false, null, null, null, null, null);
+                    addedScenario.addQuest(7, "Попутного ветра", 0, false, null, null, null, null, null);
                     scenarios.Add(addedScenario);
                 }
             }

@@ -1,7 +1,6 @@
 using Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213;
-using Assets.Resources.Scripts.SaveLoad.SaveLoader;
+using static Assets.Resources.Scripts.SaveLoad.SaveLoader;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace Assets.Resources.Scripts.GameObjects.DeserializeClasses
 {

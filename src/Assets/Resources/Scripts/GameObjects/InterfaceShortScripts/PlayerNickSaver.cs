@@ -34,6 +34,7 @@ namespace Assets.Resources.Scripts.GameObjects.InterfaceShortScripts {
 				text = text.Replace("\"", string.Empty).Replace("<", string.Empty).Replace(">", string.Empty);
 			}
 			PrefsControl.savePlayerPref(PrefsEnum.NICK, text);
+			InterfaceControl.setPlayerNick();
 		}
 	}
 }

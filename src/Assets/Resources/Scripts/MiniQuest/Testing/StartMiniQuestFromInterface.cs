@@ -1,6 +1,5 @@
 using System;
 using Assets.Resources.Scripts.MiniQuest;
-using Assets.Resources.Scripts.Constants;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.MiniQuest.Structure;
 using JetBrains.Annotations;

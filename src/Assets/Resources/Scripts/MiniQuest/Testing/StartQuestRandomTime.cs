@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using Assets.Resources.Scripts.MiniQuest;
-using Assets.Resources.Scripts.Constants;
 using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.MiniQuest.Structure;
 using JetBrains.Annotations;

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using Assets.Resources.Scripts.MiniQuest;
-using Assets.Resources.Scripts.SaveLoad.SaveLoader;
+using static Assets.Resources.Scripts.SaveLoad.SaveLoader;
 
 namespace Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213 {
     /// <summary>

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Assets.Resources.Scripts.GameObjects.Enums;
 using Assets.Resources.Scripts.Utils;
 
 namespace Assets.Resources.Scripts.Sources
 {
     // сделал вывод об авторе и музыке по статическому классу, т.к. это мета, которая не сериализуется в данный момент, а проинициализована конкретным списком
-    public class ScenarioStaticData
+    public class GameStaticData
     {
         /// <summary>
         /// Every dictionary here is keyed by the same uppercase Russian scenario titles, which the
@@ -218,6 +220,108 @@ namespace Assets.Resources.Scripts.Sources
         };
 
         /// <summary>
+        /// The stories of each stage in the order they are shown, each with its quests in the order
+        /// they are played; quest names are unique over all stories.
+        /// </summary>
+        private static readonly List<ScenarioData> GAME_DATA = new List<ScenarioData>
+        {
+            new ScenarioData("ПОСЛЕДНИЙ КОНФЕДЕРАТ", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Дорога на Запад", 2, "Вы покидаете Канзас и отправляетесь на Запад с последними деньгами в кармане."),
+                new QuestData("Салун в Санта-Фе", 3, "Шумный салун, карточный стол и незнакомец, который знает ваше имя.", share: true),
+                new QuestData("Дилижанс", 3, "Дилижанс везет золото компании, и не только вы знаете об этом.", share: true),
+                new QuestData("Земля апачей", 4, "Дорога лежит через земли апачей, а проводник исчез ночью.", share: true),
+                new QuestData("Золотая жила", 4, "Старый старатель оставил вам карту и долги.", share: true),
+                new QuestData("Последний выстрел", 5, "Капитан Крамер жив, и у него к вам старый счет.")),
+            new ScenarioData("ПЛАНЕТА АНУНАК", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Орбита", 2, "Корабль на орбите Анунака. Нужно найти место крушения шатла и спуститься к нему.", share: true),
+                new QuestData("Место крушения", 3, "Обломки шатла дымятся посреди джунглей, дипломата среди них нет.", share: true),
+                new QuestData("Джунгли Анунака", 3, "Следы ведут в джунгли, где живое все, даже трава."),
+                new QuestData("Подземный город", 4, "Под джунглями прячется город, который старше людей."),
+                new QuestData("Эвакуация", 5, "Дипломат найден. Осталось вернуться на корабль живыми.")),
+            new ScenarioData("ПИРАТЫ И КОРСАРЫ", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Выпускной экзамен", 1, "Экзамен на звание офицера: навигация, устав и немного везения."),
+                new QuestData("Первое плавание", 2, "Ваш первый корабль, первая команда и первый шторм.", share: true),
+                new QuestData("Абордаж", 3, "Пиратский бриг идет наперерез. Драться или бежать?", share: true),
+                new QuestData("Остров сокровищ", 4, "Карта из капитанской каюты ведет к безымянному острову.", share: true),
+                new QuestData("Корсарский патент", 5, "Губернатор предлагает патент корсара. Цена - ваша честь."),
+                new QuestData("Возвращение домой", 5, "Родной порт ждет героя. Или пирата?", stage: QuestStageEnum.IN_PREPARATION)),
+            new ScenarioData("ОСАДА ЗАМКА", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Тревожная весть", 1, "Егерь Торнвил принес весть: войско барона идет к замку."),
+                new QuestData("Подготовка к осаде", 2, "Стены, запасы, люди. Времени хватит не на все.", share: true),
+                new QuestData("Штурм", 3, "Барон Мак Гордон начинает штурм на рассвете."),
+                new QuestData("Вылазка", 4, "Помощь не придет, пока кто-то не прорвется к сэру Мэрдоку.")),
+            new ScenarioData("УСМЕШКА ДЖОКЕРА", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Старый цирк", 2, "Заброшенный цирк на окраине, где все началось."),
+                new QuestData("Кошмар", 3, "Сон повторяется каждую ночь, и с каждой ночью он ближе."),
+                new QuestData("Письмо из прошлого", 3, "Письмо без обратного адреса, написанное вашим детским почерком.", share: true),
+                new QuestData("Маска", 4, "Пора посмотреть в лицо тому, кто улыбается из темноты.")),
+            new ScenarioData("ПРАВО НА ПОБЕГ", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Этап", 2, "Автозак, наручники и один шанс на сотню."),
+                new QuestData("Побег", 3, "Лес, собаки и конвой по следу.", share: true),
+                new QuestData("Погоня", 3, "Город, в котором вас ищет каждый патруль.", share: true),
+                new QuestData("Правда", 4, "Тот, кто подбросил сумку, знал, что делает.")),
+            new ScenarioData("ПО ТУ СТОРОНУ ЗАКОНА", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Подвал", 3, "Темный подвал, холод и наручники на запястье."),
+                new QuestData("Игра в Кошки-Мышки", 4, "Голос из динамика предлагает сыграть."),
+                new QuestData("Голос", 4, "Вы знаете этот голос. Но откуда?"),
+                new QuestData("Выход", 5, "Дверь открыта. Это и есть самое страшное.")),
+            new ScenarioData("НА КРАЮ СВЕТА", ScenarioStageEnum.PRODUCTION,
+                new QuestData("Авиакатастрофа", 1, "Самолет падает в океан у неизвестного острова.", share: true),
+                new QuestData("Лагерь", 2, "Нужны вода, огонь и крыша над головой.", share: true),
+                new QuestData("Выжившие", 2, "Вы не одни на острове.", share: true),
+                new QuestData("Тайна острова", 3, "Ночью в джунглях горят огни, которых не должно быть.", share: true),
+                new QuestData("Сигнальный костер", 3, "Корабль на горизонте. Успеть бы разжечь костер.", share: true),
+                new QuestData("Потерянный рай", 4, "Остров не хочет вас отпускать."),
+                new QuestData("Кира в тот день (Бонус)", 3, "Тот же день глазами Киры.", price: 50)),
+        };
+
+        /// <summary>
+        /// Genres in the order the story picker shows them, with the title of each.
+        /// </summary>
+        public static readonly Dictionary<ScenarioGenreEnum, string> SCENARIO_GENRE = new Dictionary<ScenarioGenreEnum, string>
+        {
+            {ScenarioGenreEnum.ADVENTURE, "Приключения"},
+            {ScenarioGenreEnum.FANTASY, "Фантастика"},
+            {ScenarioGenreEnum.HISTORY, "История"},
+            {ScenarioGenreEnum.HORROR, "Мистика и ужасы"},
+        };
+
+        private static readonly Dictionary<string, ScenarioGenreEnum> SCENARIO_GENRE_OF_SCENARIO = new Dictionary<string, ScenarioGenreEnum>
+        {
+            {"ПОСЛЕДНИЙ КОНФЕДЕРАТ", ScenarioGenreEnum.ADVENTURE},
+            {"ПЛАНЕТА АНУНАК", ScenarioGenreEnum.FANTASY},
+            {"ПИРАТЫ И КОРСАРЫ", ScenarioGenreEnum.ADVENTURE},
+            {"ОСАДА ЗАМКА", ScenarioGenreEnum.HISTORY},
+            {"УСМЕШКА ДЖОКЕРА", ScenarioGenreEnum.HORROR},
+            {"ПРАВО НА ПОБЕГ", ScenarioGenreEnum.ADVENTURE},
+            {"ПО ТУ СТОРОНУ ЗАКОНА", ScenarioGenreEnum.HORROR},
+            {"НА КРАЮ СВЕТА", ScenarioGenreEnum.ADVENTURE},
+        };
+
+        /// <summary>
+        /// Stories that warn before they open; the warning must be accepted to play them.
+        /// </summary>
+        private static readonly Dictionary<string, string> SCENARIO_SPECIAL_MESSAGE = new Dictionary<string, string>
+        {
+            {"ПО ТУ СТОРОНУ ЗАКОНА", "Эта история содержит сцены насилия и не рекомендуется людям младше 18 лет, а также людям с неустойчивой и чувствительной психикой. Вы хотите продолжить?"},
+        };
+
+        /// <summary>
+        /// Stories that are still being written show a "to be continued" entry after their quests.
+        /// </summary>
+        private static readonly Dictionary<string, bool> SCENARIO_FINISHED = new Dictionary<string, bool>
+        {
+            {"ПОСЛЕДНИЙ КОНФЕДЕРАТ", true},
+            {"ПЛАНЕТА АНУНАК", true},
+            {"ПИРАТЫ И КОРСАРЫ", false},
+            {"ОСАДА ЗАМКА", true},
+            {"УСМЕШКА ДЖОКЕРА", true},
+            {"ПРАВО НА ПОБЕГ", true},
+            {"ПО ТУ СТОРОНУ ЗАКОНА", true},
+            {"НА КРАЮ СВЕТА", true},
+        };
+
+        /// <summary>
         /// All getters share one pattern: a null or unknown title makes the dictionary indexer
         /// throw, the exception is caught and logged, and a fallback is returned, so none of them
         /// throws to the caller. Here the fallback is an empty string, and the log holds only the
@@ -314,6 +418,127 @@ namespace Assets.Resources.Scripts.Sources
                 SimpleLogger.Error("Error getting image for: " + scenario, exc);
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// A fresh copy of the stories of the stage, so callers may change the list.
+        /// </summary>
+        public static LinkedList<ScenarioData> getGameStaticDataCopy(ScenarioStageEnum stage)
+        {
+            return new LinkedList<ScenarioData>(GAME_DATA.Where(scenario => scenario.stage == stage)
+                .Select(scenario => new ScenarioData(scenario.name, scenario.stage, scenario.quests.ToArray())));
+        }
+
+        public static ScenarioGenreEnum getGenre(string scenario)
+        {
+            try
+            {
+                return SCENARIO_GENRE_OF_SCENARIO[scenario];
+            }
+            catch (Exception exc)
+            {
+                SimpleLogger.Error("Error getting genre for: " + scenario, exc);
+            }
+            return ScenarioGenreEnum.ADVENTURE;
+        }
+
+        public static string getGenreText(ScenarioGenreEnum genre)
+        {
+            return SCENARIO_GENRE[genre];
+        }
+
+        public static bool isAgeRestricted(string scenario)
+        {
+            return SCENARIO_SPECIAL_MESSAGE.ContainsKey(scenario);
+        }
+
+        public static string getScenarioSpecialMessage(string scenario)
+        {
+            string message;
+            return SCENARIO_SPECIAL_MESSAGE.TryGetValue(scenario, out message) ? message : string.Empty;
+        }
+
+        public static bool isScenarioFinished(string scenario)
+        {
+            try
+            {
+                return SCENARIO_FINISHED[scenario];
+            }
+            catch (Exception exc)
+            {
+                SimpleLogger.Error("Error getting finished flag for: " + scenario, exc);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The quest's data by name; an unknown name logs the error and gives a free quest of
+        /// difficulty 1 with no description.
+        /// </summary>
+        private static QuestData getQuestData(string quest)
+        {
+            var questData = GAME_DATA.SelectMany(scenario => scenario.quests).FirstOrDefault(data => data.name == quest);
+            if (questData == null)
+            {
+                SimpleLogger.Error("Error getting quest data for: " + quest);
+                return new QuestData(quest, 1, string.Empty);
+            }
+            return questData;
+        }
+
+        public static int getQuestDifficulty(string quest)
+        {
+            return getQuestData(quest).difficulty;
+        }
+
+        public static string getQuestDescription(string quest)
+        {
+            return getQuestData(quest).description;
+        }
+
+        public static int getQuestPrice(string quest)
+        {
+            return getQuestData(quest).price;
+        }
+
+        public static bool isQuestShareItems(string quest)
+        {
+            return getQuestData(quest).share;
+        }
+
+        public class ScenarioData
+        {
+            public readonly string name;
+            public readonly ScenarioStageEnum stage;
+            public readonly List<QuestData> quests;
+
+            public ScenarioData(string name, ScenarioStageEnum stage, params QuestData[] quests)
+            {
+                this.name = name;
+                this.stage = stage;
+                this.quests = new List<QuestData>(quests);
+            }
+        }
+
+        public class QuestData
+        {
+            public readonly string name;
+            public readonly int difficulty;
+            public readonly string description;
+            public readonly int price;
+            public readonly bool share;
+            public readonly QuestStageEnum stage;
+
+            public QuestData(string name, int difficulty, string description, int price = 0, bool share = false,
+                QuestStageEnum stage = QuestStageEnum.RELEASED)
+            {
+                this.name = name;
+                this.difficulty = difficulty;
+                this.description = description;
+                this.price = price;
+                this.share = share;
+                this.stage = stage;
+            }
         }
     }
 }

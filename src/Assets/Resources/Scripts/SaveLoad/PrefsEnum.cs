@@ -1,0 +1,42 @@
+/// <summary>
+/// Keys of the player's prefs; a value's name is the key under which it is stored and synced, so
+/// names must never change.
+/// </summary>
+public enum PrefsEnum
+{
+    ADD_BLOCK,
+    ADS_COUNTER,
+    BOTTLE_SIZE,
+    GENDER,
+    GOLD_BOOKMARK,
+    GOLD_EYE,
+    GOLD_INK,
+    GOT_LOVE_BONUS,
+    GOT_NEWYEAR_BONUS,
+    LAST_PLAYED_APP_VERSION,
+    LAST_PLAYED_QUEST,
+    LAST_PLAYED_VERSION,
+    LAST_REWARDED_AD_SHOWN_TIME,
+    LAST_TIME_APPERATE_AD_SHOWN,
+    LAST_TIME_FIRST_PURCHASE_OFFER_SHOWN,
+    LEARNING_PASSED,
+    MUSIC_VOLUME,
+    NEED_SHOP_LEARNING,
+    NICK,
+    PLAYER_ALREADY_RATE,
+    PLAYER_POSITION,
+    PREFERRED_GENRE,
+    PURCHASING_PLAYER,
+    PUSH_DATA_SET,
+    QUEST_STYLE,
+    SHOW_PLAYER_POSITION_CHANGES,
+    SOUNDS_VOLUME,
+    START_DATA_CREATED,
+    START_QUEST_PASSED,
+    TEXT_SIZE,
+    TIME_RELOAD,
+    USER_AUTHORIZED,
+    USER_GUID,
+    USER_INFO_ALREADY_FORCED,
+    USER_REGISTRATED
+}

@@ -1,0 +1,17 @@
+namespace Assets.Resources.Scripts.Utils
+{
+    /// <summary>
+    /// Categories of the game's log; SimpleLogger prints a category only while it is active.
+    /// </summary>
+    public enum LogType
+    {
+        DEBUG,
+        ERRORS,
+        EVENTS,
+        QUESTS,
+        SAVE_LOAD,
+        SCORE,
+        TRACE_DEBUG,
+        UI_DEBUG
+    }
+}

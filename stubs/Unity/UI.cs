@@ -1,0 +1,115 @@
+// Plain stand-in of Unity's UI (not the real engine): UnityEngine.Events, UnityEngine.EventSystems and
+// UnityEngine.UI. Graphics, selectables and layout components hold their values; nothing is drawn or laid out.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events {
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public abstract class UnityEventBase {
+		internal readonly List<UnityAction> calls = new List<UnityAction>();
+		public void RemoveAllListeners() => calls.Clear();
+	}
+
+	public class UnityEvent : UnityEventBase {
+		public void AddListener(UnityAction call) => calls.Add(call);
+
+		// Over a copy: a listener may change the listeners. An exception goes to the caller.
+		public void Invoke() {
+			foreach (UnityAction call in calls.ToArray()) call?.Invoke();
+		}
+	}
+}
+
+namespace UnityEngine.EventSystems {
+	public abstract class UIBehaviour : MonoBehaviour {
+		protected virtual void Start() { }
+	}
+
+	public class EventSystem : UIBehaviour {
+		public int pixelDragThreshold { get; set; } = 10;
+	}
+
+	public class PointerEventData {
+		public PointerEventData(EventSystem eventSystem) { }
+	}
+
+	public interface IPointerClickHandler {
+		void OnPointerClick(PointerEventData eventData);
+	}
+}
+
+namespace UnityEngine.UI {
+	public abstract class Graphic : UIBehaviour {
+		public Color color { get; set; } = Color.white;
+	}
+
+	public abstract class MaskableGraphic : Graphic { }
+
+	public class Image : MaskableGraphic {
+		public Sprite sprite { get; set; }
+		public float fillAmount { get; set; } = 1;
+	}
+
+	public class Text : MaskableGraphic {
+		public string text { get; set; } = "";
+		public Font font { get; set; }
+		public FontStyle fontStyle { get; set; }
+		public int resizeTextMaxSize { get; set; } = 40;
+	}
+
+	public class Selectable : UIBehaviour {
+		public bool interactable { get; set; } = true;
+
+		// Interactable, and no enclosing CanvasGroup forbids it.
+		public bool IsInteractable() {
+			for (Transform t = transform; t is object; t = t.parent)
+				if (t.gameObject.GetComponents<CanvasGroup>().Any(g => g.enabled && !g.interactable)) return false;
+			return interactable;
+		}
+	}
+
+	public class Button : Selectable, IPointerClickHandler {
+		public class ButtonClickedEvent : UnityEvent { }
+
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+		public void OnPointerClick(PointerEventData eventData) {
+			if (enabled && gameObject.activeInHierarchy && IsInteractable()) onClick.Invoke();
+		}
+	}
+
+	public class Toggle : Selectable {
+		public bool isOn { get; set; }
+	}
+
+	public class Slider : Selectable {
+		public float value { get; set; }
+	}
+
+	public class Scrollbar : Selectable {
+		public float value { get; set; }
+	}
+
+	public class ScrollRect : UIBehaviour {
+		public float verticalNormalizedPosition { get; set; } = 1;
+	}
+
+	public class LayoutElement : UIBehaviour {
+		public float minHeight { get; set; } = -1;
+		public float preferredHeight { get; set; } = -1;
+	}
+
+	public abstract class LayoutGroup : UIBehaviour {
+		public RectOffset padding { get; set; } = new RectOffset();
+	}
+
+	public class GridLayoutGroup : LayoutGroup {
+		public Vector2 cellSize { get; set; } = new Vector2(100, 100);
+		public Vector2 spacing { get; set; }
+		public int constraintCount { get; set; } = 2;
+	}
+}
