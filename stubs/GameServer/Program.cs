@@ -3,7 +3,7 @@
 //   GET  /api/v1/register/{guid}?app_version=X  -> user id (1, 2, 3... in order of first registration) as plain text
 //   GET  /api/v1/id/{guid}                      -> user id of a registered guid, 404 for an unknown one
 //   POST /api/v1/event/{guid}/batch             -> form-encoded {"events":[{...},...]}; kept in memory and printed
-// Usage: GameServer [PORT]  (or env GAME_SERVER_PORT; default 8080). Listens on http://127.0.0.1:PORT/ until Ctrl+C.
+// Usage: GameServer [PORT]  (default 8080). Listens on http://127.0.0.1:PORT/ until stopped.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,53 +17,32 @@ namespace GameServer {
 		private static readonly Dictionary<string, int> userIds = new Dictionary<string, int>();
 		private static readonly Dictionary<string, List<Dictionary<string, string>>> events = new Dictionary<string, List<Dictionary<string, string>>>();
 
-		public static int Main(string[] args) {
-			string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-			int port = 8080;
-			if (!string.IsNullOrEmpty(portText) && (!int.TryParse(portText, out port) || port < 1 || port > 65535)) {
-				Console.Error.WriteLine("bad port: " + portText + " (usage: GameServer [PORT], or env GAME_SERVER_PORT; default 8080)");
-				return 2;
-			}
+		public static void Main(string[] args) {
+			int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
 			var listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			try {
-				listener.Start();
-			} catch (HttpListenerException e) {
-				Console.Error.WriteLine("cannot listen on 127.0.0.1:" + port + ": " + e.Message);
-				return 1;
-			}
-			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; listener.Stop(); };
+			listener.Start();
 			Console.WriteLine("listening on http://127.0.0.1:" + port);
-			while (listener.IsListening) {
-				HttpListenerContext context;
-				try {
-					context = listener.GetContext();
-				} catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException) {
-					break;
-				}
+			while (true) {
+				HttpListenerContext context = listener.GetContext();
 				try {
 					handle(context);
 				} catch (Exception e) {
 					Console.WriteLine("error: " + e.Message);
-					try { context.Response.Abort(); } catch (Exception) { }
+					context.Response.Abort();
 				}
 			}
-			listener.Close();
-			return 0;
 		}
 
 		private static void handle(HttpListenerContext context) {
 			HttpListenerRequest request = context.Request;
-			string rawUrl = request.RawUrl ?? "/";
-			string[] parts = rawUrl.Split('?')[0].Split('/', StringSplitOptions.RemoveEmptyEntries)
-				.Select(Uri.UnescapeDataString).ToArray();
+			string[] parts = request.Url.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries);
 			int status = 404;
 			string body = "not found";
-			bool api = parts.Length >= 3 && parts[0] == "api" && parts[1] == "v1";
+			bool api = parts.Length >= 4 && parts[0] == "api" && parts[1] == "v1";
 			if (api && request.HttpMethod == "GET" && parts.Length == 4 && parts[2] == "register") {
 				if (!userIds.TryGetValue(parts[3], out int id)) {
-					id = userIds.Count + 1;
-					userIds[parts[3]] = id;
+					userIds[parts[3]] = id = userIds.Count + 1;
 				}
 				status = 200;
 				body = id.ToString();
@@ -73,10 +52,7 @@ namespace GameServer {
 					body = id.ToString();
 				}
 			} else if (api && request.HttpMethod == "POST" && parts.Length == 5 && parts[2] == "event" && parts[4] == "batch") {
-				string raw;
-				using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) {
-					raw = reader.ReadToEnd();
-				}
+				string raw = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
 				List<Dictionary<string, string>> batch = parseBatch(WebUtility.UrlDecode(raw));
 				if (batch == null) {
 					status = 400;
@@ -88,9 +64,8 @@ namespace GameServer {
 					}
 					list.AddRange(batch);
 					foreach (Dictionary<string, string> ev in batch) {
-						string name = ev.TryGetValue("event_name", out string n) ? n : "(no event_name)";
-						string fields = string.Join(" ", ev.Where(p => p.Key != "event_name").Select(p => p.Key + "=" + p.Value));
-						Console.WriteLine("event " + guid + " " + name + (fields.Length > 0 ? " " + fields : ""));
+						ev.TryGetValue("event_name", out string name);
+						Console.WriteLine("event " + guid + " " + name + " " + string.Join(" ", ev.Where(p => p.Key != "event_name").Select(p => p.Key + "=" + p.Value)));
 					}
 					status = 200;
 					body = "ok";
@@ -99,35 +74,20 @@ namespace GameServer {
 			byte[] bytes = Encoding.UTF8.GetBytes(body);
 			context.Response.StatusCode = status;
 			context.Response.ContentType = "text/plain; charset=utf-8";
-			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
-			Console.WriteLine(request.HttpMethod + " " + rawUrl + " -> " + status);
+			Console.WriteLine(request.HttpMethod + " " + request.RawUrl + " -> " + status);
 		}
 
-		// {"events":[{"k":"v",...},...]} -> list of events (field name -> value as text); null when it is not that.
+		// {"events":[{"k":"v",...},...]} -> the events (field name -> value as text); null when it is not that.
 		private static List<Dictionary<string, string>> parseBatch(string json) {
 			try {
-				using (JsonDocument doc = JsonDocument.Parse(json)) {
-					if (doc.RootElement.ValueKind != JsonValueKind.Object
-						|| !doc.RootElement.TryGetProperty("events", out JsonElement array)
-						|| array.ValueKind != JsonValueKind.Array) {
-						return null;
-					}
-					var batch = new List<Dictionary<string, string>>();
-					foreach (JsonElement item in array.EnumerateArray()) {
-						if (item.ValueKind != JsonValueKind.Object) {
-							return null;
-						}
-						var ev = new Dictionary<string, string>();
-						foreach (JsonProperty p in item.EnumerateObject()) {
-							ev[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText();
-						}
-						batch.Add(ev);
-					}
-					return batch;
-				}
-			} catch (JsonException) {
+				using JsonDocument doc = JsonDocument.Parse(json);
+				return doc.RootElement.GetProperty("events").EnumerateArray()
+					.Select(item => item.EnumerateObject().ToDictionary(p => p.Name,
+						p => p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText()))
+					.ToList();
+			} catch (Exception e) when (e is JsonException || e is InvalidOperationException || e is KeyNotFoundException) {
 				return null;
 			}
 		}
