@@ -121,6 +121,8 @@ namespace Assets.Resources.Scripts.SaveLoad
             else
             {
                 SaveLoader.prefsLoaded = true;
+                InterfaceControl.loading = false;
+                AwardControl.giveStackedAward();
             }
 
             Saver.tryOpenSave(() =>
