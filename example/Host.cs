@@ -117,6 +117,8 @@ namespace Example {
 			// The nickname panel's button saves the nick typed into its field.
 			Transform nickPanel = UnityEngine.Resources.Load<GameObject>("Prefabs/PanelEnterNickName").transform;
 			nickPanel.Find("Panel/Button").gameObject.AddComponent<PlayerNickSaver>().gameObj = nickPanel.Find("Panel/InputField/TextPlayerName").gameObject;
+			// The first-purchase offer takes clicks while the canvas under it is blocked.
+			UnityEngine.Resources.Load<GameObject>("Prefabs/FirstPurchaseOffer").AddComponent<CanvasGroup>().ignoreParentGroups = true;
 		}
 
 		private static void Listen(string path, UnityEngine.Events.UnityAction action) => GameObject.Find(path).GetComponent<Button>().onClick.AddListener(action);
