@@ -117,6 +117,10 @@ namespace Example {
 			// The nickname panel's button saves the nick typed into its field.
 			Transform nickPanel = UnityEngine.Resources.Load<GameObject>("Prefabs/PanelEnterNickName").transform;
 			nickPanel.Find("Panel/Button").gameObject.AddComponent<PlayerNickSaver>().gameObj = nickPanel.Find("Panel/InputField/TextPlayerName").gameObject;
+			// The toast's panel and text are the toast canvas's own, hidden with it.
+			UnityEngine.Resources.Load<GameObject>("Prefabs/CanvasMessage").transform.Find("MessagePanel/MessageText");
+			// The rate-us offer takes clicks while the canvas under it is blocked.
+			UnityEngine.Resources.Load<GameObject>("Prefabs/RateUs").AddComponent<CanvasGroup>().ignoreParentGroups = true;
 		}
 
 		private static void Listen(string path, UnityEngine.Events.UnityAction action) => GameObject.Find(path).GetComponent<Button>().onClick.AddListener(action);

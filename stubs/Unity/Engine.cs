@@ -205,6 +205,7 @@ namespace UnityEngine {
 
 	public sealed class CanvasGroup : Behaviour {
 		public bool interactable { get; set; } = true;
+		public bool ignoreParentGroups { get; set; }
 	}
 
 	public sealed class Animator : Behaviour {

@@ -64,10 +64,13 @@ namespace UnityEngine.UI {
 	public class Selectable : UIBehaviour {
 		public bool interactable { get; set; } = true;
 
-		// Interactable, and no enclosing CanvasGroup forbids it.
+		// Interactable, and no enclosing CanvasGroup forbids it (up to one that ignores its parent groups).
 		public bool IsInteractable() {
-			for (Transform t = transform; t is object; t = t.parent)
-				if (t.gameObject.GetComponents<CanvasGroup>().Any(g => g.enabled && !g.interactable)) return false;
+			for (Transform t = transform; t is object; t = t.parent) {
+				CanvasGroup[] groups = t.gameObject.GetComponents<CanvasGroup>().Where(g => g.enabled).ToArray();
+				if (groups.Any(g => !g.interactable)) return false;
+				if (groups.Any(g => g.ignoreParentGroups)) break;
+			}
 			return interactable;
 		}
 	}

@@ -167,7 +167,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 
         private ChangedItemObj[] getCurrentItems()
         {
-            return currentItems.ToArray();
+            return currentItems.Select(item => new ChangedItemObj(item)).ToArray();
         }
 
         private string getStringPassedSteps()
