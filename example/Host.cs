@@ -3,11 +3,13 @@
 // scenes' loaders, runs the player loop and takes a user's commands, one a line:
 //   screen                    every visible object that shows text or is a button, with its path from the root:
 //                             "PATH: TEXT", "[button] PATH" or "[button] PATH: TEXT" ("[button off]" when it is
-//                             not interactable). Same-named siblings are told apart as NAME#1, NAME#2...;
-//                             new lines in a text are written as \n. A canvas whose camera is off is not seen.
+//                             not interactable), "[slider] PATH: VALUE", "[toggle] PATH: on|off". Same-named
+//                             siblings are told apart as NAME#1, NAME#2...; new lines in a text are written as \n.
+//                             A canvas whose camera is off is not seen.
 //   click NAME [n]            taps the visible object with a click handler (a Button) at that path or path end;
 //                             with n the pointer is on link n of a rich text
 //   type NAME TEXT            types the text into the field (a Text) at that path or path end, as the keyboard would
+//   drag NAME VALUE           drags the slider at that path or path end to the value (0 to 1)
 //   call Script.method [args] calls a public method of a live script, as a button wired in the scene would;
 //                             args are read by the parameters' types (int, float, bool, enum, string, which may be
 //                             quoted; for a GameObject or component, the name of the object)
@@ -108,6 +110,9 @@ namespace Example {
 			Listen("CanvasMain/BackButton", ui.buttonBackClick);
 			Listen("CanvasMain/BackgroundImage", ui.scenarioClick);
 			Listen("CanvasMain/PanelChoose/ImageRight", () => ui.switchScenario(1));
+			GameObject.Find("CanvasMain/PanelSettings/SliderMusicVolume").GetComponent<Slider>().onValueChanged.AddListener(v => ui.musicVolumeUpdated());
+			GameObject.Find("CanvasMain/PanelSettings/SliderSoundsVolume").GetComponent<Slider>().onValueChanged.AddListener(v => ui.soundVolumeUpdated());
+			GameObject.Find("CanvasMain/PanelSettings/ToggleShowRatingChanges").GetComponent<Toggle>().onValueChanged.AddListener(on => ui.onPlayerSwitchShowRatingUpdatesFlag());
 		}
 
 		// What the prefabs carry besides blank objects.
@@ -193,8 +198,12 @@ namespace Example {
 				case "screen":
 					foreach ((string path, GameObject go) in Visible()) {
 						Button button = go.GetComponents<Button>().FirstOrDefault(b => b.enabled);
+						Slider slider = go.GetComponents<Slider>().FirstOrDefault(b => b.enabled);
+						Toggle toggle = go.GetComponents<Toggle>().FirstOrDefault(b => b.enabled);
 						string text = Shown(go);
-						if (button is object) output.WriteLine((button.IsInteractable() ? "[button] " : "[button off] ") + path + (text is null ? "" : ": " + text));
+						if (slider is object) output.WriteLine("[slider] " + path + ": " + slider.value.ToString("0.00", CultureInfo.InvariantCulture));
+						else if (toggle is object) output.WriteLine("[toggle] " + path + ": " + (toggle.isOn ? "on" : "off"));
+						else if (button is object) output.WriteLine((button.IsInteractable() ? "[button] " : "[button off] ") + path + (text is null ? "" : ": " + text));
 						else if (text is object) output.WriteLine(path + ": " + text);
 					}
 					return true;
@@ -203,6 +212,9 @@ namespace Example {
 					break;
 				case "type" when args.Length == 2:
 					TypeInto(args[0], args[1]);
+					break;
+				case "drag" when args.Length == 2 && float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float to):
+					Drag(args[0], to);
 					break;
 				case "call" when args.Length >= 1 && args[0].Contains('.'):
 					Call(args[0], args.Skip(1).ToArray());
@@ -243,6 +255,12 @@ namespace Example {
 			Text[] found = Visible().Where(v => v.path == name || v.path.EndsWith("/" + name)).SelectMany(v => v.go.GetComponents<Text>()).ToArray();
 			if (found.Length == 1) found[0].text = text;
 			else output.WriteLine(found.Length == 0 ? "type: no text field " + name + " on screen" : "type: " + name + " is ambiguous");
+		}
+
+		private void Drag(string name, float value) {
+			Slider[] found = Visible().Where(v => v.path == name || v.path.EndsWith("/" + name)).SelectMany(v => v.go.GetComponents<Slider>()).Where(s => s.IsInteractable()).ToArray();
+			if (found.Length == 1) found[0].value = value;
+			else output.WriteLine(found.Length == 0 ? "drag: no slider " + name + " on screen" : "drag: " + name + " is ambiguous");
 		}
 
 		private void Call(string target, string[] args) {

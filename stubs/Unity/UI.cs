@@ -14,6 +14,15 @@ namespace UnityEngine.Events {
 		public void RemoveAllListeners() => calls.Clear();
 	}
 
+	public class UnityEvent<T0> : UnityEventBase {
+		private readonly List<UnityAction<T0>> typedCalls = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) => typedCalls.Add(call);
+
+		public void Invoke(T0 arg0) {
+			foreach (UnityAction<T0> call in typedCalls.ToArray()) call?.Invoke(arg0);
+		}
+	}
+
 	public class UnityEvent : UnityEventBase {
 		public void AddListener(UnityAction call) => calls.Add(call);
 
@@ -82,12 +91,26 @@ namespace UnityEngine.UI {
 		}
 	}
 
-	public class Toggle : Selectable {
-		public bool isOn { get; set; }
+	// Like Unity's, a change of isOn or value, by the code or the user, raises onValueChanged; a tap flips a toggle.
+	public class Toggle : Selectable, IPointerClickHandler {
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		private bool on;
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+		public bool isOn { get => on; set { if (on == value) return; on = value; onValueChanged.Invoke(value); } }
+
+		public void OnPointerClick(PointerEventData eventData) {
+			if (enabled && gameObject.activeInHierarchy && IsInteractable()) isOn = !isOn;
+		}
 	}
 
 	public class Slider : Selectable {
-		public float value { get; set; }
+		public class SliderEvent : UnityEvent<float> { }
+
+		private float at;
+		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+		// From 0 to 1, Unity's default range.
+		public float value { get => at; set { value = System.Math.Clamp(value, 0f, 1f); if (at == value) return; at = value; onValueChanged.Invoke(value); } }
 	}
 
 	public class Scrollbar : Selectable {

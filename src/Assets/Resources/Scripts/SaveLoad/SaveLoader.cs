@@ -312,6 +312,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             PrefsControl.savePlayerPref(PrefsEnum.LAST_PLAYED_APP_VERSION, userPrefsData.LAST_PLAYED_APP_VERSION);
             PrefsControl.savePlayerPref(PrefsEnum.PLAYER_ALREADY_RATE, userPrefsData.PLAYER_ALREADY_RATE);
             PrefsControl.savePlayerPref(PrefsEnum.GOT_LOVE_BONUS, userPrefsData.GOT_LOVE_BONUS);
+            PrefsControl.savePlayerPref(PrefsEnum.GOT_NEWYEAR_BONUS, userPrefsData.GOT_NEWYEAR_BONUS);
             PrefsControl.savePlayerPref(PrefsEnum.LAST_TIME_APPERATE_AD_SHOWN, userPrefsData.LAST_TIME_APPERATE_AD_SHOWN);
             PrefsControl.savePlayerPref(PrefsEnum.QUEST_STYLE, userPrefsData.QUEST_STYLE);
             PrefsControl.savePlayerPref(PrefsEnum.TEXT_SIZE, userPrefsData.TEXT_SIZE);
@@ -519,6 +520,7 @@ namespace Assets.Resources.Scripts.SaveLoad
                 PLAYER_ALREADY_RATE = PrefsControl.getPlayerPrefBool(PrefsEnum.PLAYER_ALREADY_RATE),
                 USER_REGISTRATED = PrefsControl.getPlayerPrefBool(PrefsEnum.USER_REGISTRATED),
                 GOT_LOVE_BONUS = PrefsControl.getPlayerPrefBool(PrefsEnum.GOT_LOVE_BONUS),
+                GOT_NEWYEAR_BONUS = PrefsControl.getPlayerPrefBool(PrefsEnum.GOT_NEWYEAR_BONUS),
                 LAST_TIME_APPERATE_AD_SHOWN =
                     PrefsControl.getPlayerPrefInt(PrefsEnum.LAST_TIME_APPERATE_AD_SHOWN),
                 LAST_PLAYED_QUEST = getLastPlayedQuest(),

@@ -81,6 +81,9 @@ namespace Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213
         [XmlAttribute]
         public bool GOT_LOVE_BONUS { get; set; }
 
+        [XmlAttribute]
+        public bool GOT_NEWYEAR_BONUS { get; set; }
+
 
 		[XmlAttribute]
 		public bool NEED_SHOP_LEARNING { get; set; }
