@@ -5,7 +5,7 @@
 //                             "PATH: TEXT", "[button] PATH" or "[button] PATH: TEXT" ("[button off]" when it is
 //                             not interactable), "[slider] PATH: VALUE", "[toggle] PATH: on|off". Same-named
 //                             siblings are told apart as NAME#1, NAME#2...; new lines in a text are written as \n.
-//                             A canvas whose camera is off is not seen.
+//                             Only what is on a canvas is seen, and not a canvas whose camera is off.
 //   click NAME [n]            taps the visible object with a click handler (a Button) at that path or path end;
 //                             with n the pointer is on link n of a rich text
 //   type NAME TEXT            types the text into the field (a Text) at that path or path end, as the keyboard would
@@ -308,16 +308,18 @@ namespace Example {
 		// The active objects in order with their paths, but not those of a canvas whose camera is off.
 		private static List<(string path, GameObject go)> Visible() {
 			var list = new List<(string, GameObject)>();
-			void walk(GameObject go, string path) {
+			void walk(GameObject go, string path, bool onCanvas) {
 				if (!go.activeInHierarchy || go.GetComponents<Canvas>().Any(c => c.worldCamera is object && !(c.worldCamera && c.worldCamera.enabled && c.worldCamera.gameObject.activeInHierarchy))
 				    || AnimatedOff(go))
 					return;
-				list.Add((path, go));
+				// As in Unity, UI shows only on a canvas.
+				onCanvas |= go.GetComponents<Canvas>().Length > 0;
+				if (onCanvas) list.Add((path, go));
 				List<GameObject> children = Children(go);
-				foreach (GameObject child in children) walk(child, path + "/" + Segment(child, children));
+				foreach (GameObject child in children) walk(child, path + "/" + Segment(child, children), onCanvas);
 			}
 			List<GameObject> roots = PlayerLoop.Roots.ToList();
-			foreach (GameObject root in roots) walk(root, Segment(root, roots));
+			foreach (GameObject root in roots) walk(root, Segment(root, roots), false);
 			return list;
 		}
 
