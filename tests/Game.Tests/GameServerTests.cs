@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         /// <summary>stubs/GameServer started on a free port, until disposed.</summary>
-        private sealed class Server : IDisposable
+        internal sealed class Server : IDisposable
         {
             private readonly Process process;
             private readonly StringBuilder printed = new StringBuilder();

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Assets.Resources.Scripts.GameObjects.Rating;
 using Assets.Resources.Scripts.MiniQuest;
 using Xunit;
@@ -133,12 +130,8 @@ namespace Game.Tests
         [Fact]
         public void APassWithAHighScoreOffersToRateTheGame()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
-            var game = new GameRun { ServerUrl = "http://127.0.0.1:" + port }.Play(Play(StartOrbita, Answer(2, 0, 0, 2, 0), RateAndTakeAward, StartCrashSite,
+            using var server = new GameServerTests.Server();
+            var game = new GameRun { ServerUrl = server.Url }.Play(Play(StartOrbita, Answer(2, 0, 0, 2, 0), RateAndTakeAward, StartCrashSite,
                 Answer(2, 1, 0), new[] { "wait 1", "click ButtonYes/Text", "wait 1", "screen", "click RateUs(Clone)/Panel/PanelButtons/ButtonYes/Text", "screen" }));
             Assert.Contains("CanvasMain/ScoreText: 550", game.Output);
             Assert.Contains("[button] CanvasMain/RateUs(Clone)/Panel/PanelButtons/ButtonYes/Text", game.Output);
