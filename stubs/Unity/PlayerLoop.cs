@@ -3,7 +3,8 @@
 //   RegisterScene(name, loader)        the loader creates that scene's objects and scripts; it runs at the start of the
 //                                      frame after SceneManager.LoadScene(name). Objects made before any load, and by
 //                                      lookups of scripts of the start scene, belong to "ScenarioScene".
-//   RunFrame(), Run(seconds)           frames of 1/30 s of game time: scene loads, answers of services, Start,
+//   RunFrame(), Run(seconds)           frames of 1/30 s of game time: scene loads, answers of services, (at launch,
+//                                      OnApplicationFocus(true)), Start,
 //                                      FixedUpdate (Time.fixedDeltaTime steps), Update, coroutines, text layout, and
 //                                      at the end the objects given to Destroy go. Game time is simulated; only while
 //                                      a coroutine waits for a web request does the loop wait for it in real time.
@@ -74,6 +75,8 @@ namespace UnityEngine {
 			nextButtons.Clear();
 			foreach (string scene in Take(pendingLoads)) LoadNow(scene);
 			foreach ((Action action, string scene) in Take(nextFrame)) InScene(scene, action);
+			// At launch the application gains focus before the first Start.
+			if (frame == 1) ApplicationFocus(true);
 			StartScripts();
 			deltaTime = fixedDeltaTime;
 			while (fixedTime + fixedDeltaTime <= time + 1e-6) {
