@@ -10,16 +10,15 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction<T0>(T0 arg0);
 
 	public abstract class UnityEventBase {
-		internal readonly List<UnityAction> calls = new List<UnityAction>();
+		internal readonly List<System.Delegate> calls = new List<System.Delegate>();
 		public void RemoveAllListeners() => calls.Clear();
 	}
 
 	public class UnityEvent<T0> : UnityEventBase {
-		private readonly List<UnityAction<T0>> typedCalls = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => typedCalls.Add(call);
+		public void AddListener(UnityAction<T0> call) => calls.Add(call);
 
 		public void Invoke(T0 arg0) {
-			foreach (UnityAction<T0> call in typedCalls.ToArray()) call?.Invoke(arg0);
+			foreach (UnityAction<T0> call in calls.ToArray()) call?.Invoke(arg0);
 		}
 	}
 
