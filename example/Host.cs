@@ -250,22 +250,25 @@ namespace Example {
 		}
 
 		private void Click(string name, int link) {
-			GameObject[] found = Visible().Where(v => (v.path == name || v.path.EndsWith("/" + name)) && v.go.GetComponents<IPointerClickHandler>().Length > 0)
-				.Select(v => v.go).ToArray();
-			if (found.Length == 1) PlayerLoop.Click(found[0], new Vector3(link, 0, 0));
-			else output.WriteLine(found.Length == 0 ? "click: no button " + name + " on screen" : "click: " + name + " is ambiguous");
+			GameObject go = One("click", "button", name, v => v.GetComponents<IPointerClickHandler>().Length > 0 ? new[] { v } : new GameObject[0]);
+			if (go is object) PlayerLoop.Click(go, new Vector3(link, 0, 0));
 		}
 
 		private void TypeInto(string name, string text) {
-			Text[] found = Visible().Where(v => v.path == name || v.path.EndsWith("/" + name)).SelectMany(v => v.go.GetComponents<Text>()).ToArray();
-			if (found.Length == 1) found[0].text = text;
-			else output.WriteLine(found.Length == 0 ? "type: no text field " + name + " on screen" : "type: " + name + " is ambiguous");
+			Text field = One("type", "text field", name, v => v.GetComponents<Text>());
+			if (field is object) field.text = text;
 		}
 
 		private void Drag(string name, float value) {
-			Slider[] found = Visible().Where(v => v.path == name || v.path.EndsWith("/" + name)).SelectMany(v => v.go.GetComponents<Slider>()).Where(s => s.IsInteractable()).ToArray();
-			if (found.Length == 1) found[0].value = value;
-			else output.WriteLine(found.Length == 0 ? "drag: no slider " + name + " on screen" : "drag: " + name + " is ambiguous");
+			Slider slider = One("drag", "slider", name, v => v.GetComponents<Slider>().Where(s => s.IsInteractable()));
+			if (slider is object) slider.value = value;
+		}
+
+		// The one thing of the kind at the visible path or path end; else null, and the command says why.
+		private T One<T>(string command, string kind, string name, Func<GameObject, IEnumerable<T>> pick) where T : class {
+			T[] found = Visible().Where(v => v.path == name || v.path.EndsWith("/" + name)).SelectMany(v => pick(v.go)).ToArray();
+			if (found.Length != 1) output.WriteLine(found.Length == 0 ? command + ": no " + kind + " " + name + " on screen" : command + ": " + name + " is ambiguous");
+			return found.Length == 1 ? found[0] : null;
 		}
 
 		private void Call(string target, string[] args) {
