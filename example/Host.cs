@@ -146,6 +146,9 @@ namespace Example {
 			Wire(mqr, "nextPageButton", "CanvasMiniQuest/NextPage");
 			Add<QuestStyleSetting>("CanvasMiniQuest");
 			Add<BackButtonClickedInQuestAttacher>("CanvasMiniQuest/ButtonBack");
+			// The page buttons' listeners from the scene.
+			Listen("CanvasMiniQuest/NextPage", () => mqr.switchTextPage(true));
+			Listen("CanvasMiniQuest/PrevPage", () => mqr.switchTextPage(false));
 		}
 
 		private static void ShopScene() {

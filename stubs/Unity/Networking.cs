@@ -2,6 +2,7 @@
 // (10 s timeout). Post(url, string) sends the string URL-encoded as application/x-www-form-urlencoded, as Unity
 // does. A coroutine that yields the request resumes when it is done; the player loop waits for it in real time.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -19,6 +20,7 @@ namespace UnityEngine.Networking {
 		private readonly string url;
 		private byte[] body;
 		private Task task;
+		internal static readonly List<Task> started = new List<Task>();
 
 		private UnityWebRequest(HttpMethod method, string url) {
 			this.method = method;
@@ -36,7 +38,7 @@ namespace UnityEngine.Networking {
 			new UnityWebRequest(HttpMethod.Post, uri) { body = Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData)) };
 
 		public UnityWebRequestAsyncOperation SendWebRequest() {
-			task ??= Task.Run(send);
+			if (task is null) started.Add(task = Task.Run(send));
 			return new UnityWebRequestAsyncOperation(task);
 		}
 

@@ -10,7 +10,8 @@
 //                                      a coroutine waits for a web request does the loop wait for it in real time.
 //   ApplicationFocus(bool), ApplicationPause(bool), Quit()
 //                                      OnApplicationFocus / OnApplicationPause / OnApplicationQuit on every live script;
-//                                      Quit (also Application.Quit) ends the loop: Ended is then true.
+//                                      Quit (also Application.Quit) ends the loop: Ended is then true, once the web
+//                                      requests already started have finished (5 s at most).
 //   HoldKey(key), HoldMouseButton(n)   held during the next frame (Input.GetKey, GetMouseButton, anyKey)
 //   Click(target, pointer)             a tap: Input.mousePosition = pointer, then every IPointerClickHandler on target
 //                                      (a Button invokes onClick when active and interactable)
@@ -104,8 +105,13 @@ namespace UnityEngine {
 
 		public static void Quit() {
 			if (Ended) return;
-			Ended = true;
 			Broadcast("OnApplicationQuit");
+			// As on a device, the web requests already started finish, and the coroutines waiting for them go on.
+			DateTime limit = DateTime.UtcNow.AddSeconds(5);
+			for (Routine r; DateTime.UtcNow < limit && (r = routines.FirstOrDefault(w => w.wait is AsyncOperation)) is object; Step(r))
+				((AsyncOperation)r.wait).Wait();
+			System.Threading.Tasks.Task.WaitAll(Networking.UnityWebRequest.started.ToArray(), Math.Max(0, (int)(limit - DateTime.UtcNow).TotalMilliseconds));
+			Ended = true;
 		}
 
 		public static void HoldKey(KeyCode key) => nextKeys.Add(key);

@@ -18,14 +18,18 @@ namespace Game.Tests
         [Fact]
         public void SigningInSavesToTheCloudWhichTheNextStartLoadsAndSigningOutWithDeleteRemovesIt()
         {
-            var game = new GameRun().Play(Then(SignedIn, "click Settings", "screen", "call InterfaceControl.showLoveMessage", "quit"));
+            var game = new GameRun().Play(Then(SignedIn, "click ButtonNewYearBonus", "click ButtonYes/Text", "click Award(Clone)",
+                "click Settings", "screen", "call InterfaceControl.showLoveMessage", "quit"));
             Assert.Contains("PanelAccount/Text: " + Environment.UserName, game.Output);
             Assert.True(File.Exists(CloudSave(game)));
 
-            // (the first click closes the error box that NewYearBonusAttacher raises before the account's save loads)
-            game.Play("wait 1", "screen", "click ButtonYes/Text", "call AuthenticationControl.accountButtonClick",
+            game.Play("wait 1", "screen", "quit");
+            Assert.DoesNotContain("PanelTitle/Text: Ошибка", game.Output);
+            Assert.DoesNotContain("ButtonNewYearBonus", game.Output);
+            Assert.Contains("CanvasMain/MoneyText: x 110", game.Output);
+
+            game.Play("wait 1", "call AuthenticationControl.accountButtonClick",
                 "click ButtonYes/Text", "click ButtonNo/Text", "wait 1", "click Settings", "screen", "quit");
-            Assert.Contains("CanvasMain/MoneyText: x 30", game.Output);
             Assert.Contains("PanelAccount/Text: Аккаунт не привязан", game.Output);
             Assert.False(File.Exists(CloudSave(game)));
             Assert.DoesNotContain("Exception", game.Errors);
@@ -68,17 +72,20 @@ namespace Game.Tests
         [Fact]
         public void ThePrequelQuestIsRefusedWithoutEssenceAndOtherwiseRunsToItsEndAndSetsTheNick()
         {
-            var game = new GameRun().Play(Then(Local, "call InterfaceControl.showOfferRepeatPreQuest", "click ButtonYes/Text", "screen",
+            using var server = new GameServerTests.Server();
+            var game = new GameRun { ServerUrl = server.Url }.Play(Then(Local, "call InterfaceControl.showOfferRepeatPreQuest", "click ButtonYes/Text", "screen",
                 "call InterfaceControl.showLoveMessage", "call InterfaceControl.showOfferRepeatPreQuest", "click ButtonYes/Text",
                 "wait 3", "call TextAnimationControl.blackPanelClicked", "wait 2", "screen",
                 "click ActionButton_0(Clone)", "click ActionButton_0(Clone)", "type TextPlayerName Aragorn", "click Panel/Button", "screen",
-                "click ActionButton_0(Clone)", "click ActionButton_0(Clone)#2", "click ActionButton_0(Clone)", "click ActionButton_0(Clone)#1",
-                "click ActionButton_0(Clone)#3", "screen", "click ActionButton_0(Clone)", "wait 1", "screen", "quit"));
+                "click ActionButton_0(Clone)", "click ActionButton_0(Clone)", "click ActionButton_0(Clone)#1", "click ActionButton_0(Clone)#3",
+                "click ActionButton_0(Clone)#2", "screen", "click ActionButton_0(Clone)", "wait 1", "screen", "quit"));
             Assert.Contains("MessageText: Недостаточно эссенции", game.Output);
             Assert.Contains("TextPanel/StartingText: Тьма.", game.Output);
             Assert.Contains("образуя собой надпись: \"Aragorn\"", game.Output);
             Assert.Contains("ActionButton_0(Clone)/Text: Закончить квест", game.Output);
             Assert.Contains("CanvasMain/PlayerNickText: Aragorn", game.Output); // the main screen is hidden during the quest
+            Assert.Contains("[button] CanvasMain/IconAward(Clone)", game.Output);
+            Assert.True(server.Printed("start_quest_userinfo username=Aragorn image_id=32 gender=2"), server.Text);
             Assert.DoesNotContain("click:", game.Output);
             Assert.DoesNotContain("Exception", game.Errors);
 

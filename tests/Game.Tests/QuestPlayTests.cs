@@ -114,9 +114,9 @@ namespace Game.Tests
             // Step 2 is three pages long at the new player's size 45, two at 37.
             var game = Run(StartOrbita, Answer(2), new[]
             {
-                "call MQR.switchTextPage true", "screen", "call MQR.switchTextPage false", "call QuestTextSizeSetting.fontSizeDecreased",
+                "click NextPage", "screen", "click PrevPage", "call QuestTextSizeSetting.fontSizeDecreased",
                 "call QuestTextSizeSetting.fontSizeDecreased", "call QuestTextSizeSetting.fontSizeDecreased", "call QuestTextSizeSetting.fontSizeDecreased",
-                "call MQR.switchTextPage true", "screen", "call MQR.switchTextPage false", "call MQR.switchTextPage false", "screen",
+                "click NextPage", "screen", "click PrevPage", "click PrevPage", "screen",
                 "call QuestStyleSetting.changeStyleClicked", "screen"
             });
             var screens = game.Output.Split("Description Text: ");
@@ -132,11 +132,15 @@ namespace Game.Tests
         {
             using var server = new GameServerTests.Server();
             var game = new GameRun { ServerUrl = server.Url }.Play(Play(StartOrbita, Answer(2, 0, 0, 2, 0), RateAndTakeAward, StartCrashSite,
-                Answer(2, 1, 0), new[] { "wait 1", "click ButtonYes/Text", "wait 1", "screen", "click RateUs(Clone)/Panel/PanelButtons/ButtonYes/Text", "screen" }));
+                Answer(2, 1, 0), new[] { "wait 1", "click ButtonYes/Text", "wait 1", "screen", "click RateUs(Clone)/Panel/PanelButtons/ButtonYes/Text", "screen",
+                    "click Award(Clone)", "click ButtonStar4", "wait 1", "screen" }));
             Assert.Contains("CanvasMain/ScoreText: 550", game.Output);
             Assert.Contains("[button] CanvasMain/RateUs(Clone)/Panel/PanelButtons/ButtonYes/Text", game.Output);
             Assert.Contains("OpenURL: https://play.google.com/store/apps/details", game.Output);
             Assert.Contains("CanvasMain/Award(Clone)/Panel/TextNumber: x 30", game.Output);
+            // The rating window opens with the offer, and the pass award follows the rating.
+            Assert.Contains("CanvasMain/Award(Clone)/Panel/TextDescription: За успешное прохождение квеста!", After(game.Output, "x 30"));
+            Assert.True(server.Printed("quest_rated questName=Место крушения rating=4"), server.Text);
         }
 
         [Theory]

@@ -52,7 +52,7 @@ namespace Resources.Scripts.QuestSettings
                 var currentFontSize = this.mainText.GetComponent<TextMeshProUGUI>().fontSize;
                 if (currentFontSize < MAX_TEXT_SIZE)
                 {
-                    currentFontSize += TEXT_CHANGE_VELOCITY;
+                    currentFontSize = Math.Min(currentFontSize + TEXT_CHANGE_VELOCITY, MAX_TEXT_SIZE);
                     this.mainText.GetComponent<TextMeshProUGUI>().fontSize = currentFontSize;
                     PrefsControl.savePlayerPref(PrefsEnum.TEXT_SIZE, Convert.ToInt32(currentFontSize));
                 }
@@ -70,7 +70,7 @@ namespace Resources.Scripts.QuestSettings
                 var currentFontSize = this.mainText.GetComponent<TextMeshProUGUI>().fontSize;
                 if (currentFontSize > MIN_TEXT_SIZE)
                 {
-                    currentFontSize -= TEXT_CHANGE_VELOCITY;
+                    currentFontSize = Math.Max(currentFontSize - TEXT_CHANGE_VELOCITY, MIN_TEXT_SIZE);
                     this.mainText.GetComponent<TextMeshProUGUI>().fontSize = currentFontSize;
                     PrefsControl.savePlayerPref(PrefsEnum.TEXT_SIZE, Convert.ToInt32(currentFontSize));
                 }

@@ -907,9 +907,8 @@ namespace Assets.Resources.Scripts.GameObjects
 		
 		private void actionOnCloseScoreMessage()
 		{
-			// Each branch ends in requestForRateQuest, directly or through requestForRateApp when
-			// there is no internet. That call leads to the completion award, so the award depends
-			// on this chain being reached.
+			// Each branch ends in requestForRateQuest, directly or through requestForRateApp.
+			// That call leads to the completion award, so the award depends on this chain being reached.
 			if (FirstPurchaseBonusControl.isTimeToShowFirstPurchaseOffer(isPassed))
 			{
 				FirstPurchaseBonusControl.showOffer();
@@ -958,10 +957,7 @@ namespace Assets.Resources.Scripts.GameObjects
 			{
 				RateUsControl.showOffer("CanvasMain");
 			}
-			else
-			{
-				requestForRateQuest();
-			}
+			requestForRateQuest();
 		}
 
 		private void requestForRateQuest()

@@ -702,7 +702,7 @@ namespace Assets.Resources.Scripts.MiniQuest
                                           "У вас закончилось всевидящее око, " +
                                           "Вы хотите приобрести " + 3 + " за " +
                                           ShopControl.COST_3_EYES + " эссенци" +
-                                          HelpingUtil.getCorrectPostfix(3, "ю", "и", "й")
+                                          HelpingUtil.getCorrectPostfix(ShopControl.COST_3_EYES, "ю", "и", "й")
                                           + "?",
                                           "Да", "Нет", () =>
                                           {

@@ -452,8 +452,10 @@ namespace Assets.Resources.Scripts.MiniQuest {
                 }
             }
 
+            InterfaceControl.loadPlayerPicture ();
             MusicControl.playMusic ("wild_west");
             QuestDataControl.resumeMainScene ();
+            showIconAward ();
         }
 
         /// <summary>

@@ -116,9 +116,6 @@ namespace Resources.Scripts.GameObjects.InterfaceObjects
 			}
 		}
 
-		/// <summary>
-		/// Declining saves PLAYER_ALREADY_RATE, not a purchase-offer flag.
-		/// </summary>
 		private static void setNoButton()
 		{
 			try
@@ -126,7 +123,6 @@ namespace Resources.Scripts.GameObjects.InterfaceObjects
                 Button button = instance.transform.Find("Panel/PanelButtons/ButtonNo/Text").gameObject.GetComponent<Button>();
                 button.onClick.AddListener(() =>
                 {
-					PrefsControl.savePlayerPref(PrefsEnum.PLAYER_ALREADY_RATE, true);
 			        AnalyticsClient.sendEvent(EventEnum.first_purchase_bonus, new Dictionary<string, string>{ { "action", "x2" }, { "result", false.ToString() } });
 			        dispose();
                 });    

@@ -1,3 +1,4 @@
+using System.Collections;
 using Assets.Resources.Scripts.Controls;
 using Assets.Resources.Scripts.SaveLoad;
 using TMPro;
@@ -10,6 +11,11 @@ namespace Resources.Scripts.GameObjects.InterfaceShortScripts {
 	public class NewYearBonusAttacher : MonoBehaviour {
 
 		void Start () {
+			StartCoroutine(attachWhenPrefsLoaded());
+		}
+
+		private IEnumerator attachWhenPrefsLoaded () {
+			while (!SaveLoader.prefsLoaded) yield return null;
 			var transform = GetComponent<Button>();
 			// Once the bonus flag is saved the button removes itself on every later start.
 			bool receivedBonus = PrefsControl.getPlayerPrefBool(PrefsEnum.GOT_NEWYEAR_BONUS);
