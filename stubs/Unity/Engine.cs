@@ -90,7 +90,6 @@ namespace UnityEngine {
 	// The console is standard error; standard output is left to the host.
 	public static class Debug {
 		public static void Log(object message) => Console.Error.WriteLine(message ?? "Null");
-		public static void LogWarning(object message) => Console.Error.WriteLine(message ?? "Null");
 		public static void LogError(object message) => Console.Error.WriteLine(message ?? "Null");
 		public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
 	}
@@ -179,16 +178,12 @@ namespace UnityEngine {
 
 	public enum KeyCode { Escape = 27 }
 
-	// Fed by the host (PlayerLoop.HoldKey, HoldMouseButton, Click).
+	// Fed by the host (PlayerLoop.HoldKey, Click); no mouse button is held between taps.
 	public static class Input {
 		public static bool GetKey(KeyCode key) => PlayerLoop.keys.Contains(key);
-		public static bool GetMouseButton(int button) => PlayerLoop.mouseButtons.Contains(button);
-		public static bool anyKey => PlayerLoop.keys.Count > 0 || PlayerLoop.mouseButtons.Count > 0;
+		public static bool GetMouseButton(int button) => false;
+		public static bool anyKey => PlayerLoop.keys.Count > 0;
 		public static Vector3 mousePosition => PlayerLoop.mousePosition;
-	}
-
-	public static class JsonUtility {
-		public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true });
 	}
 
 	public sealed class Camera : Behaviour {

@@ -42,8 +42,6 @@ namespace UnityEngine.Networking {
 			return new UnityWebRequestAsyncOperation(task);
 		}
 
-		public AsyncOperation Send() => SendWebRequest();
-
 		private async Task send() {
 			try {
 				using var request = new HttpRequestMessage(method, url);

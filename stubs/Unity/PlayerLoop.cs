@@ -12,7 +12,7 @@
 //                                      OnApplicationFocus / OnApplicationPause / OnApplicationQuit on every live script;
 //                                      Quit (also Application.Quit) ends the loop: Ended is then true, once the web
 //                                      requests already started have finished (5 s at most).
-//   HoldKey(key), HoldMouseButton(n)   held during the next frame (Input.GetKey, GetMouseButton, anyKey)
+//   HoldKey(key)                       held during the next frame (Input.GetKey, anyKey)
 //   Click(target, pointer)             a tap: Input.mousePosition = pointer, then every IPointerClickHandler on target
 //                                      (a Button invokes onClick when active and interactable)
 //   Invoke(owner, action)              runs action as owner's scene would (objects it makes belong there; an exception
@@ -39,7 +39,6 @@ namespace UnityEngine {
 		internal static double time, fixedTime;
 		internal static float deltaTime = FrameTime, fixedDeltaTime = 0.02f;
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-		internal static readonly HashSet<int> mouseButtons = new HashSet<int>();
 		internal static Vector3 mousePosition;
 
 		private static long frame;
@@ -52,7 +51,6 @@ namespace UnityEngine {
 		private static readonly List<Routine> routines = new List<Routine>();
 		private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 		private static readonly HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
-		private static readonly HashSet<int> nextButtons = new HashSet<int>();
 
 		public static bool Ended { get; private set; }
 		public static IReadOnlyList<GameObject> Roots => roots.ToList();
@@ -71,9 +69,6 @@ namespace UnityEngine {
 			keys.Clear();
 			keys.UnionWith(nextKeys);
 			nextKeys.Clear();
-			mouseButtons.Clear();
-			mouseButtons.UnionWith(nextButtons);
-			nextButtons.Clear();
 			foreach (string scene in Take(pendingLoads)) LoadNow(scene);
 			foreach ((Action action, string scene) in Take(nextFrame)) InScene(scene, action);
 			// At launch the application gains focus before the first Start.
@@ -97,7 +92,6 @@ namespace UnityEngine {
 			while (doomed.Count > 0)
 				foreach (Object o in Take(doomed)) DestroyNow(o);
 			keys.Clear();
-			mouseButtons.Clear();
 		}
 
 		public static void ApplicationFocus(bool hasFocus) => Broadcast("OnApplicationFocus", hasFocus);
@@ -115,7 +109,6 @@ namespace UnityEngine {
 		}
 
 		public static void HoldKey(KeyCode key) => nextKeys.Add(key);
-		public static void HoldMouseButton(int button) => nextButtons.Add(button);
 
 		public static void Click(GameObject target, Vector3 pointer) {
 			mousePosition = pointer;

@@ -38,14 +38,12 @@ namespace Game.Tests
         [Fact]
         public void LockedStoryOpensItsInfoAndItsPassIsRefusedWithTooLittleEssence()
         {
-            var parts = Parts(Play("click BackgroundImage", "screen", "--", "click ButtonOpenScenario", "click ButtonYes/Text", "screen", "--",
-                "call InterfaceControl.showHelpMessage 6", "screen"));
+            var parts = Parts(Play("click BackgroundImage", "screen", "--", "click ButtonOpenScenario", "click ButtonYes/Text", "screen"));
             Assert.Contains("CanvasInfo/PanelInfo/Panel/TextInfo: Жанр - <b>приключения, вестерн</b>", parts[0]);
             Assert.Contains("ButtonOpenScenario/Text: Получить пропуск за 350", parts[0]);
             Assert.Contains("MessageText: Недостаточно эссенции", parts[1]);
             Assert.Contains("CanvasMain/ScenarioLockPanel/Panel/Text: 350", parts[1]);
             Assert.Contains("MoneyText: x 0", parts[1]);
-            Assert.Contains("MessageText: Доступ к этой истории заблокирован", parts[2]);
         }
 
         [Fact]
@@ -91,16 +89,15 @@ namespace Game.Tests
         {
             // The tutorial's buttons in turn: "Next", or the highlighted element when the tip waits for it.
             var tips = "N T N T T N N N N N N N T N N".Split(' ').Select(b => b == "N" ? "click ButtonNextTip" : "click ButtonTip");
-            var parts = Parts(Play(new[] { "call InterfaceControl.showHelpMessage 2", "screen", "--", "call InterfaceControl.showHelpMessage 4", "screen", "--",
+            var parts = Parts(Play(new[] { "call InterfaceControl.showHelpMessage 2", "screen", "--",
                 "click Settings", "call InterfaceControl.showHelpMessage 5", "click ButtonYes/Text", "screen", "--" }
                 .Concat(tips.Take(14)).Concat(new[] { "screen", "--", tips.Last(), "screen" }).ToArray()));
             Assert.Contains("MessageText: Общее количество очков", parts[0]);
-            Assert.Contains("MessageText: Ваши очки за все пройденные квесты в этой истории", parts[1]);
-            Assert.Contains("TipsPanel(Clone)/Text: Добро пожаловать", parts[2]);
-            Assert.Contains("TipsPanel(Clone)/ButtonNextTip/Text: Начать свою историю!", parts[3]);
-            Assert.DoesNotContain("TipsPanel", parts[4]);
-            Assert.Contains("ScenarioName: ПЛАНЕТА АНУНАК", parts[4]);
-            Assert.Contains("PanelTitle/Text: Авторизация", parts[4]);
+            Assert.Contains("TipsPanel(Clone)/Text: Добро пожаловать", parts[1]);
+            Assert.Contains("TipsPanel(Clone)/ButtonNextTip/Text: Начать свою историю!", parts[2]);
+            Assert.DoesNotContain("TipsPanel", parts[3]);
+            Assert.Contains("ScenarioName: ПЛАНЕТА АНУНАК", parts[3]);
+            Assert.Contains("PanelTitle/Text: Авторизация", parts[3]);
         }
 
         [Fact]

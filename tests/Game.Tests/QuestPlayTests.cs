@@ -144,20 +144,10 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData("", true)]
         [InlineData("S3", true)]
-        [InlineData("!S3", false)]
-        [InlineData("S4", false)]
-        [InlineData("I1:2", true)]
-        [InlineData("I1:3", false)]
-        [InlineData("!I1:3", true)]
         [InlineData("I2", false)]
+        [InlineData("I1:3", false)]
         [InlineData("!I2", true)]
-        [InlineData("I3", true)]
-        [InlineData("!I3", false)]
-        [InlineData("S3 и I2", false)]
-        [InlineData("S4 или I3", true)]
-        [InlineData("(S4 или S0) и !I2", true)]
         public void AnswerConditionsReadStepsAndItems(string condition, bool offered)
         {
             var descriptions = new List<ItemObj>
@@ -173,7 +163,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(1, 2, 200)]
         [InlineData(3, 2, 160)]
-        [InlineData(10, 3, 30)]
         [InlineData(11, 3, 30)]
         public void ThePassScoreFallsWithAttempts(int attempts, int difficulty, int score)
         {

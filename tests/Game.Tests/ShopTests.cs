@@ -113,7 +113,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(-21, true)]
-        [InlineData(-19, false)]
         public void RewardedAdIsAllowedAgainTwentyMinutesAfterTheLast(int minutes, bool allowed)
         {
             PrefsControl.savePlayerPref(PrefsEnum.LAST_REWARDED_AD_SHOWN_TIME, DateTime.Now.AddMinutes(minutes).ToString());

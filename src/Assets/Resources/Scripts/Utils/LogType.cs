@@ -10,7 +10,6 @@ namespace Assets.Resources.Scripts.Utils
         EVENTS,
         QUESTS,
         SAVE_LOAD,
-        SCORE,
         TRACE_DEBUG,
         UI_DEBUG
     }

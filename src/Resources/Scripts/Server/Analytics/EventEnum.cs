@@ -5,7 +5,6 @@ public enum EventEnum
 {
     ad_shown,
     app_version_updated,
-    apperate_ad_shown,
     bookmark_used,
     dialog_result,
     error,
