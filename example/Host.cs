@@ -277,7 +277,7 @@ namespace Example {
 		private void Call(string target, string[] args) {
 			string typeName = target.Substring(0, target.LastIndexOf('.'));
 			string methodName = target.Substring(target.LastIndexOf('.') + 1);
-			MonoBehaviour script = Everything().SelectMany(go => go.GetComponents<MonoBehaviour>())
+			MonoBehaviour script = UnityEngine.Resources.FindObjectsOfTypeAll<MonoBehaviour>()
 				.Where(s => s.GetType().Name == typeName || s.GetType().FullName == typeName)
 				.OrderBy(s => s.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
 			if (script is null) {
@@ -340,11 +340,6 @@ namespace Example {
 			Animator animator = go.GetComponents<Animator>().FirstOrDefault();
 			bool set = animator is object && animator.GetBool(shownBy.TrimStart('!'));
 			return shownBy.StartsWith("!") ? set : !set;
-		}
-
-		private static IEnumerable<GameObject> Everything() {
-			IEnumerable<GameObject> walk(GameObject go) => new[] { go }.Concat(Children(go).SelectMany(walk));
-			return PlayerLoop.Roots.SelectMany(walk);
 		}
 
 		private static List<GameObject> Children(GameObject go) => go.transform.Cast<Transform>().Select(t => t.gameObject).ToList();

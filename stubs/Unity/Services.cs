@@ -31,7 +31,7 @@ namespace UnityEngine.Advertisements {
 
 namespace UnityEngine.Purchasing {
 	public class ProductMetadata {
-		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice) {
+		public ProductMetadata(string title, string description, string currencyCode, decimal localizedPrice) {
 			localizedTitle = title;
 			localizedDescription = description;
 			isoCurrencyCode = currencyCode;
@@ -83,7 +83,7 @@ namespace EasyMobile {
 		};
 
 		private static IAPProduct product(string name, string title, string description, decimal price) =>
-			new IAPProduct(name, new ProductMetadata(price + " ₽", title, description, "RUB", price));
+			new IAPProduct(name, new ProductMetadata(title, description, "RUB", price));
 
 		private static IAPProduct find(string name) => catalog.FirstOrDefault(p => p.Name == name);
 
