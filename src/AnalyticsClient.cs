@@ -106,6 +106,7 @@ public class AnalyticsClient : MonoBehaviour {
 			GameControl.loadUserId(userIdReceived);
 			registerCallback.Invoke();
 		}
+		www.Dispose();
 		tryingRegister = false;
 	}
 
@@ -141,6 +142,7 @@ public class AnalyticsClient : MonoBehaviour {
 				www.responseCode, userIdReceived));
 			GameControl.loadUserId(userIdReceived);
 		}
+		www.Dispose();
 	}
 
 	public static void sendEvent(EventEnum passedEventEnum, IDictionary<string, string> parameters, bool forceSending = false) {
@@ -247,7 +249,8 @@ public class AnalyticsClient : MonoBehaviour {
 		}
 		var parametersJson = "{";
 		for (int i = 0; i < list.Count; i++) {
-			parametersJson += "\"" + list[i].Key + "\":\"" + list[i].Value + "\"";
+			parametersJson += "\"" + list[i].Key + "\":\"" + list[i].Value?.Replace("\\", "\\\\").Replace("\"", "\\\"")
+				.Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t") + "\"";
 			if (i + 1 != dictionary.Count) {
 				parametersJson += ", ";
 			}
@@ -258,7 +261,10 @@ public class AnalyticsClient : MonoBehaviour {
 
 	private IEnumerator sendMultipleEvents() {
 		var events = new List<Event>(data.unsendedEventList);
+		// Until the server answers, the events are kept on file as queued.
+		data.getQueuedEvents().AddRange(events);
 		data.unsendedEventList.Clear();
+		save();
 		if (events.Count > 0) {
 			var listOfUuids = events.Select(eventObj => eventObj.guid).Distinct().ToList();
 			foreach (string uuid in listOfUuids) {
@@ -271,7 +277,7 @@ public class AnalyticsClient : MonoBehaviour {
 					if (www.responseCode == ServerSettings.HTTP_OK) {
 						SimpleLogger.Log(LogType.EVENTS,
 							string.Format("Events uploaded ({0}), upload response: status = {1}, message = {2}",
-								events.Count, www.responseCode, www.downloadHandler.text));
+								eventsToSend.Count, www.responseCode, www.downloadHandler.text));
 						events = events.Except(eventsToSend).ToList();
 					} else {
 						data.unsendedEventList.AddRange(eventsToSend);
@@ -284,6 +290,8 @@ public class AnalyticsClient : MonoBehaviour {
 					data.unsendedEventList.AddRange(eventsToSend);
 					SimpleLogger.Log(LogType.EVENTS, www.error + ". Save event for further try");
 				}
+				data.getQueuedEvents().RemoveAll(eventsToSend.Contains);
+				www.Dispose();
 			}
 		}
 		save();
@@ -331,6 +339,9 @@ public class AnalyticsClient : MonoBehaviour {
 						BinaryFormatter bf = new BinaryFormatter();
 						dataTmp = (AnalyticData)bf.Deserialize(file);
 						if (dataTmp.unsendedEventList != null) {
+							// Events still queued when the app ended got no answer: they are sent again.
+							dataTmp.unsendedEventList.AddRange(dataTmp.getQueuedEvents());
+							dataTmp.getQueuedEvents().Clear();
 							dataTmp.unsendedEventList.ForEach(delegate (Event action) {
 								if (action.guid == null) {
 									action.guid = SystemInfo.deviceUniqueIdentifier;
@@ -344,7 +355,8 @@ public class AnalyticsClient : MonoBehaviour {
 				}
 			} catch (Exception e) {
 				SimpleLogger.Error("Error during load serialized file: " + Application.persistentDataPath + "/" + FILE_NAME + "; Exception: " + e);
-				throw;
+				dataTmp = new AnalyticData();
+				dataTmp.unsendedEventList = new List<Event>();
 			}
 		} else {
 			dataTmp = new AnalyticData();

@@ -14,7 +14,7 @@ namespace UnityEngine.Networking {
 		public string text => Encoding.UTF8.GetString(data);
 	}
 
-	public class UnityWebRequest {
+	public class UnityWebRequest : IDisposable {
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		private readonly HttpMethod method;
 		private readonly string url;
@@ -36,6 +36,8 @@ namespace UnityEngine.Networking {
 		public static UnityWebRequest Get(string uri) => new UnityWebRequest(HttpMethod.Get, uri);
 		public static UnityWebRequest Post(string uri, string postData) =>
 			new UnityWebRequest(HttpMethod.Post, uri) { body = Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData)) };
+
+		public void Dispose() { }
 
 		public UnityWebRequestAsyncOperation SendWebRequest() {
 			if (task is null) started.Add(task = Task.Run(send));

@@ -40,6 +40,30 @@ namespace Game.Tests
             Assert.True(server.Printed(QuestStarted), server.Text);
         }
 
+        // The event file cut short, as when the app is killed while writing it.
+        [Fact]
+        public void ACutShortEventFileIsReplacedAndNewEventsAreSent()
+        {
+            var game = new GameRun().Play(StartQuestAndLeave);
+            var file = Path.Combine(game.DataDir, "SUSPENDED_EVENTS.dat");
+            File.WriteAllBytes(file, File.ReadAllBytes(file)[..200]);
+            using var server = new Server();
+            game.ServerUrl = server.Url;
+            game.Play(StartQuestAndLeave[3..]);
+            Assert.True(server.Printed("quest_started questName=Орбита"), server.Text);
+        }
+
+        [Fact]
+        public void AValueWithABackslashReachesTheServerAsTyped()
+        {
+            using var server = new Server();
+            new GameRun { ServerUrl = server.Url }.Play("click SkipLearningButton", "click ButtonNo/Text", "call InterfaceControl.showLoveMessage",
+                "call InterfaceControl.showOfferRepeatPreQuest", "click ButtonYes/Text", "wait 3", "call TextAnimationControl.blackPanelClicked", "wait 2",
+                "click ActionButton_0(Clone)", "click ActionButton_0(Clone)", @"type TextPlayerName ¯\_(ツ)_/¯", "click Panel/Button", "click ActionButton_0(Clone)",
+                "click ActionButton_0(Clone)", "click ActionButton_0(Clone)#1", "click ActionButton_0(Clone)#3", "click ActionButton_0(Clone)#2", "quit");
+            Assert.True(server.Printed(@"start_quest_userinfo username=¯\_(ツ)_/¯ image_id=32"), server.Text);
+        }
+
         /// <summary>stubs/GameServer started on a free port, until disposed.</summary>
         internal sealed class Server : IDisposable
         {
