@@ -37,7 +37,12 @@ namespace Assets.Resources.Scripts.SaveLoad {
                     (savedGame, error) => {
                         saveOpenedGame(savedGame, error);
 
-                        action?.Invoke();
+                        // The action (a pending save) runs on an opened save only; else that save ends here.
+                        if ((savedGameObject != null) && (savedGameObject.IsOpen)) {
+                            action?.Invoke();
+                        } else {
+                            isSavingNowToRemote = false;
+                        }
                     });
                 }
             }
@@ -57,7 +62,6 @@ namespace Assets.Resources.Scripts.SaveLoad {
                     SimpleLogger.Error("Saved game is not opened without error!");
                 }
             } else {
-                tryOpenSave();
                 if (!error.Contains("AuthenticationError")) {
                     SimpleLogger.Error("Open saved game failed with error: " + error);
                 }
@@ -75,15 +79,16 @@ namespace Assets.Resources.Scripts.SaveLoad {
                         (updatedSavedGame, savingError) => {
                             if (String.IsNullOrEmpty(savingError)) {
                                 SimpleLogger.Log(LogType.DEBUG, "Data saved to remote successfull");
-                                isSavingNowToRemote = false;
                             } else {
                                 SimpleLogger.Error("Error during saving game to remote: " + savingError);
                             }
+                            isSavingNowToRemote = false;
                             tryOpenSave();
                         });
-                isSavingNowToRemote = false;
             } else {
                 SimpleLogger.Log(LogType.DEBUG, "Saving game attempt with closed save");
+                // The open answers only when game services are initialized; else no save is pending.
+                isSavingNowToRemote = GameServices.IsInitialized();
                 tryOpenSave(() => {
                     saveGameDataToRemote(gameData);
                 });
