@@ -68,8 +68,8 @@ namespace Resources.Scripts.Controls
 
             setItemList(startItems);
             setStringParam(QuestParametersEnum.questName, questName);
-            // The steps string must be a non-empty comma list such as "3,7,12". An empty or null
-            // string throws here, unlike the answers string on the next line.
+            // The steps string is a comma list such as "3,7,12"; an empty one, as saved for a quest
+            // with no steps yet, gives an empty list, like the answers string on the next line.
             setPassedSteps(passedSteps);
             setPassedAnswers(passedAnswers);
             setQuestBookmark(bookmark);
@@ -307,7 +307,7 @@ namespace Resources.Scripts.Controls
 
         private static void setPassedSteps(string passedSteps)
         {
-            setPassedSteps(passedSteps.Split(',').Select(int.Parse).ToList());
+            setPassedSteps(string.IsNullOrEmpty(passedSteps) ? new List<int>() : passedSteps.Split(',').Select(int.Parse).ToList());
         }
 
         private static void setPassedAnswers(string passedAnswers)

@@ -31,8 +31,10 @@ namespace Resources.Scripts.Controls.GoogleServices
                 setImage(panelAccount);
             }
             
-            // These static handlers are subscribed on each Start, so another Start would subscribe
-            // them again.
+            // These static handlers are subscribed on each Start, so any left by an earlier Start
+            // are removed first.
+            GameServices.UserLoginSucceeded -= authenticationSucceeded;
+            GameServices.UserLoginFailed -= authenticationFailed;
             GameServices.UserLoginSucceeded += authenticationSucceeded;
             GameServices.UserLoginFailed += authenticationFailed;
         }

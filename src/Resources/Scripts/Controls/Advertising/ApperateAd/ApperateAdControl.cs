@@ -9,6 +9,7 @@ namespace Resources.Scripts.Controls.Advertising.ApperateAd
     {
         private static WebviewInitScript apperateAdViewer;
         private static bool isApperateAdReady;
+        private static WebviewInitScript viewerWithShowHandlers;
 
         public static bool IsApperateAdReady()
         {
@@ -64,29 +65,35 @@ namespace Resources.Scripts.Controls.Advertising.ApperateAd
             {
                 Assets.Resources.Scripts.SaveLoad.PrefsControl.savePlayerPref(PrefsEnum.LAST_TIME_APPERATE_AD_SHOWN, DateTime.Today.Day);
 
-                apperateAdViewer.successShowedEvent += () =>
+                // The handlers go on the static viewer once, not on every show.
+                if (viewerWithShowHandlers != apperateAdViewer)
                 {
-                    AnalyticsClient.sendEvent(EventEnum.apperate_ad_shown, new Dictionary<string, string>
-                    {
-                        {"message", "success"}
-                    }, sendToAppodeal: false);
-                };
+                    viewerWithShowHandlers = apperateAdViewer;
 
-                apperateAdViewer.goToMarketEvent += () =>
-                {
-                    AnalyticsClient.sendEvent(EventEnum.apperate_ad_shown, new Dictionary<string, string>
+                    apperateAdViewer.successShowedEvent += () =>
                     {
-                        {"message", "clicked"}
-                    }, sendToAppodeal: false);
-                };
+                        AnalyticsClient.sendEvent(EventEnum.apperate_ad_shown, new Dictionary<string, string>
+                        {
+                            {"message", "success"}
+                        }, sendToAppodeal: false);
+                    };
 
-                apperateAdViewer.closeEvent += () =>
-                {
-                    AnalyticsClient.sendEvent(EventEnum.apperate_ad_shown, new Dictionary<string, string>
+                    apperateAdViewer.goToMarketEvent += () =>
                     {
-                        {"message", "closed"}
-                    }, sendToAppodeal: false);
-                };
+                        AnalyticsClient.sendEvent(EventEnum.apperate_ad_shown, new Dictionary<string, string>
+                        {
+                            {"message", "clicked"}
+                        }, sendToAppodeal: false);
+                    };
+
+                    apperateAdViewer.closeEvent += () =>
+                    {
+                        AnalyticsClient.sendEvent(EventEnum.apperate_ad_shown, new Dictionary<string, string>
+                        {
+                            {"message", "closed"}
+                        }, sendToAppodeal: false);
+                    };
+                }
 
                 apperateAdViewer.showAdvert();
             }
