@@ -46,7 +46,7 @@ namespace Assets.Resources.Scripts.SaveLoad
 
         public static void savePlayerPref(PrefsEnum key, float value)
         {
-            data[key.ToString()] = $"{value:N2}";
+            data[key.ToString()] = $"{value:R}";
         }
 
         public static void savePlayerPref(PrefsEnum key, bool flag)

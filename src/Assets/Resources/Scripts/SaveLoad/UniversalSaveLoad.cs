@@ -10,9 +10,9 @@ namespace Assets.Resources.Scripts.SaveLoad {
 		public static void save(System.Object objectToSave, string fileName) {
 			try {
 				BinaryFormatter bf = new BinaryFormatter();
-				FileStream file = File.Create(Application.persistentDataPath + "/" + fileName);
-				bf.Serialize(file, objectToSave);
-				file.Close();
+				using (FileStream file = File.Create(Application.persistentDataPath + "/" + fileName)) {
+					bf.Serialize(file, objectToSave);
+				}
 			} catch (Exception e) {
 				SimpleLogger.Error("Error during serialize object. " + e);
 				throw;

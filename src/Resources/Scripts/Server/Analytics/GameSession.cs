@@ -19,10 +19,15 @@ namespace Resources.Scripts.Server.Analytics {
         }
         
         private static void sendSessionEvent() {
+            // A session is sent once: a quit after the focus loss that ended it sends nothing more.
+            if (startSessionTime == DateTime.MinValue) {
+                return;
+            }
             AnalyticsClient.sendEvent(EventEnum.game_session, new Dictionary<string, string> {
                 { "start", startSessionTime.ToString(CultureInfo.InvariantCulture) },
                 { "end", DateTime.Now.ToString(CultureInfo.InvariantCulture) }
             });
+            startSessionTime = DateTime.MinValue;
         }
     }
 }

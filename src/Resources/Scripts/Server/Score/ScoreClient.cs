@@ -94,6 +94,7 @@ namespace Resources.Scripts.Server.Score {
                     www.responseCode, www.downloadHandler.text));
                 lambdaProcessJson(www.downloadHandler.text);
             }
+            www.Dispose();
         }
         
     }

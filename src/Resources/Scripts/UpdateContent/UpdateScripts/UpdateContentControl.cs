@@ -35,6 +35,7 @@ namespace Resources.Scripts.UpdateContent.UpdateScripts
                     // The per-item catch lets one bad update be skipped without losing the rest.
                     try
                     {
+                        tempUpdateItem = null;
                         tempUpdateItem = getItemForId(updatesList.updates, i);
                         if (tempUpdateItem.version_from > versionFrom && tempUpdateItem.version_from <= versionTo)
                         {
