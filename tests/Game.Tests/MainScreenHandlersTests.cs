@@ -1,7 +1,11 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Assets.Resources.Scripts.Controls;
+using Assets.Resources.Scripts.SaveLoad;
 using EasyMobile;
+using Resources.Scripts.Server.Analytics;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -148,6 +152,39 @@ namespace Game.Tests
             Assert.DoesNotContain("ScenarioLockPanel", restart.Output);
             Assert.Contains("CanvasInfo/ButtonOpenScenario/Text: Играть", restart.Output);
             Assert.Contains("MoneyText: x " + money, restart.Output);
+        }
+    }
+
+    // The dialog box as the screens call it, in the game started in this process.
+    [Collection("in-process game")]
+    public class DialogBoxTests
+    {
+        private const string Box = "CanvasDialogBox(Clone)/Panel/Panel/PanelButtons/ButtonYes/";
+        private readonly InProcessGame game;
+
+        public DialogBoxTests(InProcessGame game) => this.game = game;
+
+        private void Show(DialogBoxImageEnum image)
+        {
+            PlayerLoop.Invoke(null, () => MessageControl.showDialog("Иконка", "", null, image));
+            game.Play("wait 0.1");
+        }
+
+        [Fact]
+        public void AGoldIconIsPlacedOnceAndLeavesWithItsDialogAndADialogOpenedFromOkStaysOpen()
+        {
+            PrefsControl.savePlayerPref(PrefsEnum.GOLD_INK, true);
+            Show(DialogBoxImageEnum.INK);
+            Show(DialogBoxImageEnum.INK);
+            PrefsControl.savePlayerPref(PrefsEnum.GOLD_INK, false);
+            var icon = GameObject.Find(Box + "Image").transform;
+            Assert.Equal(1, icon.childCount);
+            Show(DialogBoxImageEnum.MONEY);
+            Assert.Equal(0, icon.childCount);
+
+            PlayerLoop.Invoke(null, () => MessageControl.showMessageBox("Первое", "", () => MessageControl.showMessageBox("Второе", "")));
+            Assert.Contains("PanelTitle/Text: Второе", game.Play("click " + Box + "Text", "screen"));
+            game.Play("click " + Box + "Text");
         }
     }
 }

@@ -1,7 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Resources.Scripts.GameObjects.Enums;
 using Assets.Resources.Scripts.GameObjects.Rating;
 using Assets.Resources.Scripts.MiniQuest;
+using Assets.Resources.Scripts.MiniQuest.Structure;
+using Assets.Resources.Scripts.SaveLoad;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -167,6 +171,32 @@ namespace Game.Tests
         public void ThePassScoreFallsWithAttempts(int attempts, int difficulty, int score)
         {
             Assert.Equal(score, ScoreCalculator.getScore(attempts, difficulty));
+        }
+    }
+
+    // No shipped quest takes the last item away, so a step made here does, in the game started in this process.
+    [Collection("in-process game")]
+    public class QuestItemsTests
+    {
+        private readonly InProcessGame game;
+
+        public QuestItemsTests(InProcessGame game) => this.game = game;
+
+        [Fact]
+        public void TheItemsPanelEmptiesWhenTheLastItemIsTaken()
+        {
+            game.Play("click SkipLearningButton", "click ButtonNo/Text", "click ButtonScenarioPicker",
+                "click ScenarioRegion(Clone)#2/Body/PickScenarioElement(Clone)/Image", "click BackgroundImage",
+                "click Quest(Clone)#1", "click Quest(Clone)#1", "click ButtonYes/Text", "wait 1", "wait 0.3", "click ActionButton_0(Clone)#1");
+            var mqr = UnityEngine.Object.FindObjectOfType<MQR>();
+            var step = new MiniStep(1).setDescription("Интендант забирает батареи.");
+            step.addAnswer(1, "Отдать", null, items => { items.Clear(); mqr.updatePanel(step); });
+            PlayerLoop.Invoke(mqr, () => mqr.updatePanel(step));
+            Assert.Contains("PanelItems/Item_0(Clone)/Text: батарея 2 шт", game.Play("wait 0.1", "screen"));
+            Assert.DoesNotContain("PanelItems/Item_0", game.Play("wait 0.3", "click ActionButton_0(Clone)", "wait 0.1", "screen"));
+            PlayerLoop.Invoke(mqr, () => mqr.endQuest(QuestEndState.FAILED));
+            game.Play("wait 1", "key Escape");
+            PrefsControl.savePlayerPref(PrefsEnum.LAST_PLAYED_QUEST, "false");
         }
     }
 }

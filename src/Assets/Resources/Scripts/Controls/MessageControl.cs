@@ -264,12 +264,11 @@ namespace Assets.Resources.Scripts.Controls
                 title.text = titleText;
                 text.text = bodyText;
                 text.alignment = alignment;
-                // setYesButton already adds hide as a listener, so hide runs twice here; hide has
-                // no side effects beyond deactivating and scrolling, so repeating it is harmless.
+                // setYesButton already adds hide as a listener before this action, so a dialog
+                // that yesPressed opens stays shown.
                 setYesButton("Ok", () =>
                 {
                     yesPressed?.Invoke();
-                    hide();
                 }, DialogBoxImageEnum.EMPTY);
                 // Single-button mode: the No button is hidden and re-enabled by the next
                 // setNoButton call.
@@ -374,12 +373,14 @@ namespace Assets.Resources.Scripts.Controls
             if (image != DialogBoxImageEnum.EMPTY)
             {
                 buttonYesImage.SetActive(true);
+                // A gold prefab left by an earlier dialog is removed, so icons do not stack.
+                ObjectCreateUtil.deleteChildren(buttonYesImage);
                 string imagePath = null;
                 switch (image)
                 {
                     case DialogBoxImageEnum.INK:
                         // With the gold upgrade a prefab is placed on the image object instead of
-                        // a sprite, and imagePath stays null so the plain Image is removed below.
+                        // a sprite, and imagePath stays null so the plain Image is hidden below.
                         if (SaveLoad.PrefsControl.getPlayerPrefBool(PrefsEnum.GOLD_INK))
                         {
                             ObjectCreateUtil.simplePrefabInstantiate("Prefabs/GoldItems/GoldInk", buttonYesImage, true);
@@ -418,14 +419,15 @@ namespace Assets.Resources.Scripts.Controls
                 }
                 if (imagePath != null)
                 {
+                    buttonYesImage.GetComponent<Image>().enabled = true;
                     buttonYesImage.GetComponent<Image>().sprite =
                         UnityEngine.Resources.Load<Sprite>(imagePath);
                 }
                 else
                 {
-                    // The Image component is destroyed, not disabled, so a later dialog that sets
-                    // a sprite on buttonYesImage will find no Image here.
-                    Destroy(buttonYesImage.GetComponent<Image>());
+                    // The Image component is disabled, not destroyed, so a later dialog can set a
+                    // sprite on buttonYesImage and show it again.
+                    buttonYesImage.GetComponent<Image>().enabled = false;
                 }
             }
             else

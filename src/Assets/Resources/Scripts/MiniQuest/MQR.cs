@@ -1066,12 +1066,6 @@ namespace Assets.Resources.Scripts.MiniQuest
 
         private void updateItemsList()
         {
-            // An empty inventory leaves the panel as it is instead of clearing it.
-            if (currentItems.Count == 0)
-            {
-                return;
-            }
-
             foreach (Transform child in panelItems.transform)
             {
                 Destroy(child.gameObject);

@@ -27,16 +27,15 @@ namespace Assets.Resources.Scripts.Utils
             var rectTransform = obj.GetComponent<RectTransform>();
             rectTransform.anchoredPosition3D = Vector3.zero;
             rectTransform.localScale = Vector3.one;
-            // Stretching anchors to the parent's corners; the offsets below are applied either
-            // way.
+            // Stretching anchors to the parent's corners with zero offsets fills the parent;
+            // otherwise the prefab keeps its own size.
             if (stretchToParent)
             {
                 rectTransform.anchorMin = Vector2.zero;
                 rectTransform.anchorMax = Vector2.one;
+                rectTransform.offsetMin = Vector2.zero;
+                rectTransform.offsetMax = Vector2.zero;
             }
-            
-            rectTransform.offsetMin = Vector3.zero;
-            rectTransform.offsetMax = Vector3.one;
             
             return obj;
         }
