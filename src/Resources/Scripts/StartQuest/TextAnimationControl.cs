@@ -78,7 +78,7 @@ namespace Resources.Scripts.StartQuest {
                     if (text != String.Empty) {
                         textObj.text = text;
                         hiding = false;
-                        timeCounter = HIDE_TIME_MS;
+                        timeCounter = 0;
                     } else {
                         textObj.text = String.Empty;
                         var thirdTextPosition = GameObject.Find ("TextPanel");

@@ -297,9 +297,9 @@ namespace Assets.Resources.Scripts.GameObjects
 			{
 				var statPart = initQuestStat(statsParent, height);
 				statPart.transform.Find("StatNameText").GetComponent<Text>().text = "Пройдено с попытки";
-				// Attempts are capped at 11 by the increment guards, but only exactly 10 is shown
-				// as "> 10"; the stored value is still used for colouring.
-				var attemptsNotToo = attempts == 10 ? "> " + 10 : "" + attempts;
+				// Attempts are capped at 11 by the increment guards, and 11 is shown as "> 10";
+				// the stored value is still used for colouring.
+				var attemptsNotToo = attempts > 10 ? "> " + 10 : "" + attempts;
 				// An unfinished story or zero attempts always shows a plain "0", whatever the
 				// stored count is.
 				attemptsNotToo = (attempts == 0 || !isPassed) ? "0" : HelpingUtil.simpleColor(attemptsNotToo, attempts, 0, 10, true);

@@ -243,7 +243,7 @@ namespace Assets.Resources.Scripts.GameObjects.DeserializeClasses.till213 {
                    "\nattempts: " + attempts +
                    "\nis_passed: " + is_passed +
                    "\nitem_text: " + item_text +
-                   "\nfoundSuccessfulEnds: " + foundSuccessfulEnds +
+                   "\nfoundSuccessfulEnds: " + string.Join(",", foundSuccessfulEnds ?? new int[0]) +
                    quest_progress +
                    items_str;
         }
