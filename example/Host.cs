@@ -14,7 +14,7 @@
 //                             args are read by the parameters' types (int, float, bool, enum, string, which may be
 //                             quoted; for a GameObject or component, the name of the object)
 //   wait SECONDS              runs the player loop for that much game time
-//   key KEY                   holds the key (e.g. Escape, the Back key) for one frame
+//   key KEY                   holds the key (e.g. Escape, the Back key) for one frame, and lets it go the next
 //   focus true|false          the app gains or loses focus (OnApplicationFocus, OnApplicationPause)
 //   notify                    the player opens the first pending local notification
 //   quit                      OnApplicationQuit, then the end (also at the end of input)
@@ -232,6 +232,7 @@ namespace Example {
 					return !PlayerLoop.Ended;
 				case "key" when args.Length == 1 && Enum.TryParse(args[0], out KeyCode key):
 					PlayerLoop.HoldKey(key);
+					PlayerLoop.RunFrame();
 					break;
 				case "focus" when args.Length == 1 && bool.TryParse(args[0], out bool focus):
 					if (focus) PlayerLoop.ApplicationPause(false);

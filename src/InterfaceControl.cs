@@ -164,8 +164,9 @@ public class InterfaceControl : MonoBehaviour
             else
                 disableGoldUi("inc", inkImage);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            SimpleLogger.Error(e);
         }
     }
 
@@ -180,8 +181,9 @@ public class InterfaceControl : MonoBehaviour
             else
                 disableGoldUi("bookmark", bookmarkImage);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            SimpleLogger.Error(e);
         }
     }
 
@@ -196,8 +198,9 @@ public class InterfaceControl : MonoBehaviour
             else
                 disableGoldUi("eye", eyeImage);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            SimpleLogger.Error(e);
         }
     }
 
@@ -239,8 +242,9 @@ public class InterfaceControl : MonoBehaviour
                 UnityEngine.Resources.Load<Sprite>(
                     "Images/Interface/RatingScene/PlayerIcons/" + indx);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            SimpleLogger.Error(e);
         }
     }
 
@@ -272,7 +276,7 @@ public class InterfaceControl : MonoBehaviour
                 soundsVolume == -1f ? 0.1f : soundsVolume;
 
             musicControl.setMusicVolume(musicVolume == -1f ? 0.5f : musicVolume);
-            musicControl.setSoundVolume(soundsVolume == -1f ? 0.5f : soundsVolume);
+            musicControl.setSoundVolume(soundsVolume == -1f ? 0.1f : soundsVolume);
         }
         catch (Exception e)
         {
@@ -295,7 +299,7 @@ public class InterfaceControl : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             if (SceneControl.pausingScene == TScenes.ShopScene)
                 SceneControl.resumeMainScene();

@@ -181,6 +181,7 @@ namespace UnityEngine {
 	// Fed by the host (PlayerLoop.HoldKey, Click); no mouse button is held between taps.
 	public static class Input {
 		public static bool GetKey(KeyCode key) => PlayerLoop.keys.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => PlayerLoop.keys.Contains(key) && !PlayerLoop.lastKeys.Contains(key);
 		public static bool GetMouseButton(int button) => false;
 		public static bool anyKey => PlayerLoop.keys.Count > 0;
 		public static Vector3 mousePosition => PlayerLoop.mousePosition;

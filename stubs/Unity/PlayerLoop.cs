@@ -12,7 +12,8 @@
 //                                      OnApplicationFocus / OnApplicationPause / OnApplicationQuit on every live script;
 //                                      Quit (also Application.Quit) ends the loop: Ended is then true, once the web
 //                                      requests already started have finished (5 s at most).
-//   HoldKey(key)                       held during the next frame (Input.GetKey, anyKey)
+//   HoldKey(key)                       held during the next frame (Input.GetKey, anyKey; GetKeyDown when it was not held
+//                                      the frame before)
 //   Click(target, pointer)             a tap: Input.mousePosition = pointer, then every IPointerClickHandler on target
 //                                      (a Button invokes onClick when active and interactable)
 //   Invoke(owner, action)              runs action as owner's scene would (objects it makes belong there; an exception
@@ -38,7 +39,7 @@ namespace UnityEngine {
 		internal static string currentScene = StartScene;
 		internal static double time, fixedTime;
 		internal static float deltaTime = FrameTime, fixedDeltaTime = 0.02f;
-		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), lastKeys = new HashSet<KeyCode>();
 		internal static Vector3 mousePosition;
 
 		private static long frame;
@@ -91,6 +92,8 @@ namespace UnityEngine {
 				if (b is TMPro.TMP_Text text && !text.destroyed) text.Layout(false);
 			while (doomed.Count > 0)
 				foreach (Object o in Take(doomed)) DestroyNow(o);
+			lastKeys.Clear();
+			lastKeys.UnionWith(keys);
 			keys.Clear();
 		}
 

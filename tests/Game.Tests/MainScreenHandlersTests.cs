@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using EasyMobile;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -115,6 +116,34 @@ namespace Game.Tests
             Assert.Contains("ScenarioName: ПЛАНЕТА АНУНАК", parts[3]);
             Assert.Contains("PanelText/Text: Вы уверены, что хотите выйти?", parts[4]);
             Assert.Equal("", parts[5].Trim());
+        }
+    }
+
+    // The Back key held for several frames, in the game started in this process: it goes back once.
+    [Collection("in-process game")]
+    public class BackHeldTests
+    {
+        private const string Exit = "Вы уверены, что хотите выйти?";
+        private readonly InProcessGame game;
+
+        public BackHeldTests(InProcessGame game) => this.game = game;
+
+        [Fact]
+        public void BackHeldClosesTheSettingsOnly()
+        {
+            // From what the other tests left, single presses back to the exit question; "Отмена", then the settings.
+            var screen = game.Play("click SkipLearningButton", "click ButtonNo/Text");
+            for (var i = 0; i < 6 && !screen.Contains(Exit); i++)
+                screen = game.Play("key Escape", "screen");
+            game.Play("click ButtonNo/Text", "click Settings");
+            for (var i = 0; i < 3; i++)
+            {
+                PlayerLoop.HoldKey(KeyCode.Escape);
+                PlayerLoop.RunFrame();
+            }
+            screen = game.Play("screen");
+            Assert.DoesNotContain("PanelSettings/PanelAccount", screen);
+            Assert.DoesNotContain(Exit, screen);
         }
     }
 
