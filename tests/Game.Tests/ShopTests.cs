@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Resources.Scripts.Controls;
+using Assets.Resources.Scripts.GameObjects.InterfaceShortScripts;
 using Assets.Resources.Scripts.GameObjects.Shop;
 using Assets.Resources.Scripts.SaveLoad;
 using EasyMobile;
@@ -77,7 +78,7 @@ namespace Game.Tests
         }
     }
 
-    // A completed purchase and the ad's waiting time, in the game started in this process.
+    // A completed purchase, the ad's waiting time and the ink refill after the clock moved back, in the game started in this process.
     [Collection("in-process game")]
     public class ShopPurchaseTests
     {
@@ -117,6 +118,16 @@ namespace Game.Tests
         {
             PrefsControl.savePlayerPref(PrefsEnum.LAST_REWARDED_AD_SHOWN_TIME, DateTime.Now.AddMinutes(minutes).ToString());
             Assert.Equal(allowed, AdsControl.rewardedAdIsAllowed(false));
+        }
+
+        [Fact]
+        public void ClockMovedBackAnHourTakesNoInkAndKeepsTheTimer()
+        {
+            GameControl.releaseInk();
+            GameControl.addInk(2, false);
+            GameControl.loadTimer(DateTime.Now.AddHours(1).ToString(), 600);
+            Assert.Equal(2, GameControl.getValue(ValueTypeEnum.INK));
+            Assert.Equal(600, Timer.getSecondsLeftInt());
         }
     }
 }

@@ -560,6 +560,9 @@ namespace Assets.Resources.Scripts.Controls
                     return;
                 }
 
+                // A clock moved back by less than that counts as no time away.
+                playedTimeSeconds = Math.Max(playedTimeSeconds, 0);
+
                 // Whole reload periods that passed grant one ink each. For example, with a
                 // 600-second reload and 1500 seconds away, 2 ink are added and 300 seconds remain.
                 var inkToAdd = playedTimeSeconds / Settings.inkReloadTimeSeconds;
