@@ -33,7 +33,7 @@ namespace Assets.Resources.Scripts.GameObjects {
             check<AnalyticsClient>();
         }
 
-        protected void check<T>() {
+        protected void check<T>() where T : Component {
             var component = scriptContainer.GetComponent<T>();
             if (component == null) {
                 throw new Exception($"Not found {typeof(T).FullName} in {scriptContainer.name}");

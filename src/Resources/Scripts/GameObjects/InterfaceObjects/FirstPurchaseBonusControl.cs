@@ -40,20 +40,19 @@ namespace Resources.Scripts.GameObjects.InterfaceObjects
 			rectTransform.offsetMax = Vector2.one;
 			setYesButton();
 			setNoButton();
-			// Only the day of the month is stored, so the offer is treated as already shown on the
-			// same day number of any month.
+			// The offer's day is stored as a count of whole days, so only the same date counts as
+			// already shown.
 			PrefsControl.savePlayerPref(PrefsEnum.LAST_TIME_APPERATE_AD_SHOWN, DateTime.Today.Day);
-			PrefsControl.savePlayerPref(PrefsEnum.LAST_TIME_FIRST_PURCHASE_OFFER_SHOWN, DateTime.Today.Day);
+			PrefsControl.savePlayerPref(PrefsEnum.LAST_TIME_FIRST_PURCHASE_OFFER_SHOWN, (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay));
 		}
 
 		/// <summary>
-		/// Compares day numbers only. For example, a value of 5 saved on 5 March also matches 5
-		/// April.
+		/// Compares whole-day numbers, so a value saved on 5 March does not match 5 April.
 		/// </summary>
 		private static bool alreadyShownToday()
 		{
 			int lastTimePurchaseOfferGotShown = PrefsControl.getPlayerPrefInt(PrefsEnum.LAST_TIME_FIRST_PURCHASE_OFFER_SHOWN);
-			int today = DateTime.Today.Day;
+			int today = (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay);
 			SimpleLogger.Log(Assets.Resources.Scripts.Utils.LogType.TRACE_DEBUG, "Last first purchase offer shown " + lastTimePurchaseOfferGotShown + ", today is " + today);
 			return today == lastTimePurchaseOfferGotShown;
 		}
