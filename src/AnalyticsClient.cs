@@ -264,8 +264,8 @@ public class AnalyticsClient : MonoBehaviour {
 		// Until the server answers, the events are kept on file as queued.
 		data.getQueuedEvents().AddRange(events);
 		data.unsendedEventList.Clear();
-		save();
 		if (events.Count > 0) {
+			save();
 			var listOfUuids = events.Select(eventObj => eventObj.guid).Distinct().ToList();
 			foreach (string uuid in listOfUuids) {
 				var eventsToSend = events.Where(eventObj => eventObj.guid == uuid).ToList();
