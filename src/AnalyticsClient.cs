@@ -342,9 +342,9 @@ public class AnalyticsClient : MonoBehaviour {
 							// Events still queued when the app ended got no answer: they are sent again.
 							dataTmp.unsendedEventList.AddRange(dataTmp.getQueuedEvents());
 							dataTmp.getQueuedEvents().Clear();
-							dataTmp.unsendedEventList.ForEach(delegate (Event action) {
-								if (action.guid == null) {
-									action.guid = SystemInfo.deviceUniqueIdentifier;
+							dataTmp.unsendedEventList.ForEach(delegate (Event ev) {
+								if (ev.guid == null) {
+									ev.guid = SystemInfo.deviceUniqueIdentifier;
 								}
 							});
 						}

@@ -269,10 +269,10 @@ public class InterfaceControl : MonoBehaviour
             musicControl = Object.FindObjectOfType<MusicControl>();
             ErrorUtil.isNotNull(musicControl, "Music control not found!");
 
-            var child = settingsPanel.gameObject;
-            child.transform.Find("SliderMusicVolume").GetComponent<Slider>().value =
+            var panel = settingsPanel.gameObject;
+            panel.transform.Find("SliderMusicVolume").GetComponent<Slider>().value =
                 musicVolume == -1f ? 0.5f : musicVolume;
-            child.transform.Find("SliderSoundsVolume").GetComponent<Slider>().value =
+            panel.transform.Find("SliderSoundsVolume").GetComponent<Slider>().value =
                 soundsVolume == -1f ? 0.1f : soundsVolume;
 
             musicControl.setMusicVolume(musicVolume == -1f ? 0.5f : musicVolume);

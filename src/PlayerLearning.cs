@@ -287,8 +287,8 @@ public class PlayerLearning : MonoBehaviour
 
         try
         {
-            Button button2 = buttonNextObject.GetComponent<Button>();
-            button2.onClick.RemoveAllListeners();
+            Button nextButton = buttonNextObject.GetComponent<Button>();
+            nextButton.onClick.RemoveAllListeners();
         }
         catch (Exception e)
         {

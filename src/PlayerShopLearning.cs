@@ -263,8 +263,8 @@ public class PlayerShopLearning : MonoBehaviour {
 
         try
         {
-            Button button2 = buttonNextObject.GetComponent<Button>();
-            button2.onClick.RemoveAllListeners();
+            Button nextButton = buttonNextObject.GetComponent<Button>();
+            nextButton.onClick.RemoveAllListeners();
         }
         catch (System.Exception e)
         {

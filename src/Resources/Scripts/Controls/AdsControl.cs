@@ -31,17 +31,17 @@ namespace Resources.Scripts.Controls
 
 			var lastTime = Convert.ToDateTime(adTime);
 			var span = DateTime.Now - lastTime;
-			var sinceLastMax = Mathf.FloorToInt(HelpingUtil.doubleToFloat(span.TotalSeconds));
+			var secondsSinceLastAd = Mathf.FloorToInt(HelpingUtil.doubleToFloat(span.TotalSeconds));
 			const int maxSec = 1200;
 
-			if (sinceLastMax >= maxSec)
+			if (secondsSinceLastAd >= maxSec)
 			{
 				return true;
 			}
 
 			if (showInfoMessage)
 			{
-				var t = TimeSpan.FromSeconds(maxSec - sinceLastMax);
+				var t = TimeSpan.FromSeconds(maxSec - secondsSinceLastAd);
 
 				var text = string.Format("{0:D2} мин {1:D2} сек", t.Minutes, t.Seconds);
 

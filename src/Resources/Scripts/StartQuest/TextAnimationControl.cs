@@ -8,16 +8,13 @@ using Object = System.Object;
 
 namespace Resources.Scripts.StartQuest {
     /// <summary>
-    /// Fades intro lines in and out: each click fades the current line out over HIDE_TIME_MS, then
-    /// the next line fades in over APPEAR_TIME_MS.
+    /// Fades intro lines in and out: each click fades the current line out over HIDE_TIME_SECONDS, then
+    /// the next line fades in over APPEAR_TIME_SECONDS.
     /// </summary>
     public class TextAnimationControl : MonoBehaviour {
         private TextMeshProUGUI textObj;
-        /// <summary>
-        /// Both values are in seconds, since they are compared with sums of Time.deltaTime.
-        /// </summary>
-        private const float HIDE_TIME_MS = 1;
-        private const float APPEAR_TIME_MS = 3;
+        private const float HIDE_TIME_SECONDS = 1;
+        private const float APPEAR_TIME_SECONDS = 3;
         private float timeCounter;
         private bool hiding;
         private bool animationInProgress;
@@ -28,7 +25,7 @@ namespace Resources.Scripts.StartQuest {
         void Start () {
             try {
                 textObj = GameObject.Find ("StartingText").GetComponent<TextMeshProUGUI> ();
-                timeCounter = HIDE_TIME_MS;
+                timeCounter = HIDE_TIME_SECONDS;
                 hiding = false;
                 animationInProgress = true;
             } catch (Exception e) {
@@ -44,7 +41,7 @@ namespace Resources.Scripts.StartQuest {
                 return;
             }
 
-            timeCounter = HIDE_TIME_MS;
+            timeCounter = HIDE_TIME_SECONDS;
             hiding = true;
             animationInProgress = true;
         }
@@ -62,14 +59,14 @@ namespace Resources.Scripts.StartQuest {
                 // The flash animation starts only on the first fade-out.
                 if (firstClick) {
                     firstClick = false;
-                    var thirdTextPosition = GameObject.Find ("TextPanel");
-                    thirdTextPosition.GetComponent<Animator> ().SetBool ("flash", true);
+                    var textPanel = GameObject.Find ("TextPanel");
+                    textPanel.GetComponent<Animator> ().SetBool ("flash", true);
                 }
 
                 timeCounter -= Time.deltaTime;
 
                 if (timeCounter > 0) {
-                    var currentTimeInAlpha = timeCounter / HIDE_TIME_MS;
+                    var currentTimeInAlpha = timeCounter / HIDE_TIME_SECONDS;
                     textObj.color = changeAlpfa (Color.white, currentTimeInAlpha);
                 } else {
                     var text = StartQuestTextSource.getNextText ();
@@ -81,15 +78,15 @@ namespace Resources.Scripts.StartQuest {
                         timeCounter = 0;
                     } else {
                         textObj.text = String.Empty;
-                        var thirdTextPosition = GameObject.Find ("TextPanel");
-                        thirdTextPosition.GetComponent<Animator> ().SetBool ("hide", true);
+                        var textPanel = GameObject.Find ("TextPanel");
+                        textPanel.GetComponent<Animator> ().SetBool ("hide", true);
                     }
                 }
             } else {
                 timeCounter += Time.deltaTime;
 
-                if (timeCounter < APPEAR_TIME_MS) {
-                    var currentTimeInAlpha = timeCounter / APPEAR_TIME_MS;
+                if (timeCounter < APPEAR_TIME_SECONDS) {
+                    var currentTimeInAlpha = timeCounter / APPEAR_TIME_SECONDS;
                     textObj.color = changeAlpfa (Color.white, currentTimeInAlpha);
                 } else {
                     textObj.color = changeAlpfa (Color.white, 1);

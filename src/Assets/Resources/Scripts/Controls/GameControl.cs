@@ -549,10 +549,10 @@ namespace Assets.Resources.Scripts.Controls
             {
                 // Whole seconds since the app lost focus or was quit; the float conversion drops
                 // sub-second precision. A negative result means the device clock moved backwards.
-                var playedTimeSeconds = Mathf.FloorToInt(HelpingUtil.doubleToFloat((DateTime.Now - quitedTime).TotalSeconds));
+                var secondsAway = Mathf.FloorToInt(HelpingUtil.doubleToFloat((DateTime.Now - quitedTime).TotalSeconds));
                 // A clock more than ten hours behind the quit time is treated as tampering: no ink
                 // is granted and the timer restarts from a full reload period.
-                if (playedTimeSeconds < -10 * 3600)
+                if (secondsAway < -10 * 3600)
                 {
                     AnalyticsClient.sendEvent(EventEnum.hack_detected, new Dictionary<string, string>{{"reason", "3"}});
                     MessageControl.showMessageBox("Обнаружено нарушение", "Внимание, была замечена подозрительная активность в приложении - зафиксирована накрутка чернил. При повторном обнаружении подобной активности Вы будете исключены из рейтинга и будут предприняты меры ограничения доступа к игре.");
@@ -561,24 +561,24 @@ namespace Assets.Resources.Scripts.Controls
                 }
 
                 // A clock moved back by less than that counts as no time away.
-                playedTimeSeconds = Math.Max(playedTimeSeconds, 0);
+                secondsAway = Math.Max(secondsAway, 0);
 
                 // Whole reload periods that passed grant one ink each. For example, with a
                 // 600-second reload and 1500 seconds away, 2 ink are added and 300 seconds remain.
-                var inkToAdd = playedTimeSeconds / Settings.inkReloadTimeSeconds;
-                var remainInk = playedTimeSeconds % Settings.inkReloadTimeSeconds;
+                var inkToAdd = secondsAway / Settings.inkReloadTimeSeconds;
+                var leftoverSeconds = secondsAway % Settings.inkReloadTimeSeconds;
                 
                 // If the leftover time covers what remained on the running timer, one more ink is
                 // earned and the next period starts. Example: 600-second reload, 300 leftover, 200
                 // left on the timer gives one extra ink and 600 - 300 + 200 = 500 seconds left.
-                if (remainInk >= secondsLeft)
+                if (leftoverSeconds >= secondsLeft)
                 {
                     inkToAdd++;
-                    secondsLeft = Settings.inkReloadTimeSeconds - remainInk + secondsLeft;
+                    secondsLeft = Settings.inkReloadTimeSeconds - leftoverSeconds + secondsLeft;
                 }
                 else
                 {
-                    secondsLeft -= remainInk;
+                    secondsLeft -= leftoverSeconds;
                 }
 
                 // The limited add is used, so offline refill never pushes ink above the bottle

@@ -299,11 +299,11 @@ namespace Assets.Resources.Scripts.GameObjects
 				statPart.transform.Find("StatNameText").GetComponent<Text>().text = "Пройдено с попытки";
 				// Attempts are capped at 11 by the increment guards, and 11 is shown as "> 10";
 				// the stored value is still used for colouring.
-				var attemptsNotToo = attempts > 10 ? "> " + 10 : "" + attempts;
+				var attemptsText = attempts > 10 ? "> " + 10 : "" + attempts;
 				// An unfinished story or zero attempts always shows a plain "0", whatever the
 				// stored count is.
-				attemptsNotToo = (attempts == 0 || !isPassed) ? "0" : HelpingUtil.simpleColor(attemptsNotToo, attempts, 0, 10, true);
-				statPart.transform.Find("StatValueText").GetComponent<Text>().text = "" + attemptsNotToo;
+				attemptsText = (attempts == 0 || !isPassed) ? "0" : HelpingUtil.simpleColor(attemptsText, attempts, 0, 10, true);
+				statPart.transform.Find("StatValueText").GetComponent<Text>().text = "" + attemptsText;
 			}
 			catch (Exception e)
 			{
@@ -856,10 +856,10 @@ namespace Assets.Resources.Scripts.GameObjects
 
 		public void updateQuestProgress()
 		{
-			var passedSteps1 = QuestDataControl.getPassedStepsAsString();
-			var passedAnswers1 = QuestDataControl.getPassedAnswersAsString();
+			var passedSteps = QuestDataControl.getPassedStepsAsString();
+			var passedAnswers = QuestDataControl.getPassedAnswersAsString();
 			var itemListCopy = QuestDataControl.getItemListCopy();
-			progress = new SaveLoader.QuestForkPoint(passedSteps1, null, itemListCopy.ToArray(), passedAnswers1);
+			progress = new SaveLoader.QuestForkPoint(passedSteps, null, itemListCopy.ToArray(), passedAnswers);
 		}
 
 		private void actionOnPastFirstTime(List<int> passedSteps)

@@ -306,9 +306,9 @@ namespace Assets.Resources.Scripts.GameObjects {
                 MessageControl.showToastMessage("Эта история еще выходит. Ждите новые квесты уже в ближайших обновлениях!\n");
             });
 
-            RectTransform questInstanceRect = button.GetComponent<RectTransform>();
-            questInstanceRect.anchoredPosition3D = Vector3.zero;
-            questInstanceRect.localScale = Vector3.one;
+            RectTransform buttonRect = button.GetComponent<RectTransform>();
+            buttonRect.anchoredPosition3D = Vector3.zero;
+            buttonRect.localScale = Vector3.one;
         }
     }
 }

@@ -135,12 +135,12 @@ namespace Assets.Resources.Scripts.MiniQuest
 		private static int getAmountOfItemFromPredicat(string predicate)
 		{
 			int amount = 1;
-			int value = predicate.IndexOf(":", StringComparison.Ordinal);
-			if (value == -1)
+			int colonIndex = predicate.IndexOf(":", StringComparison.Ordinal);
+			if (colonIndex == -1)
 			{
 				return 0;
 			}
-			string amountString = predicate.Substring(value+1, predicate.Length-(value+1));
+			string amountString = predicate.Substring(colonIndex+1, predicate.Length-(colonIndex+1));
 			try
 			{
 				amount = Convert.ToInt32(amountString);

@@ -397,9 +397,9 @@ namespace Assets.Resources.Scripts.MiniQuest
 
         private void setupItemPanelSizes()
         {
-            Rect sizeDelta = GameObject.Find("CanvasMiniQuest").GetComponent<RectTransform>().rect;
-            float parentHeight = sizeDelta.height;
-            float parentWidth = sizeDelta.width;
+            Rect canvasRect = GameObject.Find("CanvasMiniQuest").GetComponent<RectTransform>().rect;
+            float parentHeight = canvasRect.height;
+            float parentWidth = canvasRect.width;
 
             panelItems = GameObject.Find("PanelItems");
 
@@ -745,12 +745,12 @@ namespace Assets.Resources.Scripts.MiniQuest
                 eventParams.Add("message",GameControl.getValue(ValueTypeEnum.EYES) + string.Empty);
             }
             AnalyticsClient.sendEvent(EventEnum.eye_used, eventParams);
-            Answer step = lastLoadedStep.answers.First(it => it.id == answerId);
+            Answer answer = lastLoadedStep.answers.First(it => it.id == answerId);
             // Real progress is saved before the flag is set and the answer's action runs, so the
             // preview can be undone.
             currentProgress = makeProgressPoint();
             insideEyeVision = true;
-            step.action(currentItems);
+            answer.action(currentItems);
         }
 
         public void updatePanelGraphics()
@@ -912,15 +912,15 @@ namespace Assets.Resources.Scripts.MiniQuest
 
         private void instantiateBackButton()
         {
-            GameObject nextStepButton = createButton("[Вернуться назад]", buttonsScroll, buttonHeight);
-            nextStepButton.GetComponent<Button>().onClick.AddListener(revertProgressFromEyeVisionStep);
+            GameObject backButton = createButton("[Вернуться назад]", buttonsScroll, buttonHeight);
+            backButton.GetComponent<Button>().onClick.AddListener(revertProgressFromEyeVisionStep);
 
-            nextStepButton.transform.Find("EyeImage").GetComponent<Button>().onClick.AddListener(() =>
+            backButton.transform.Find("EyeImage").GetComponent<Button>().onClick.AddListener(() =>
             {
                 MessageControl.showToastMessage("Это вернет вас назад");
             });
             
-            buttons.Add(nextStepButton);
+            buttons.Add(backButton);
         }
 
         public void updatePanel(MiniStep step)

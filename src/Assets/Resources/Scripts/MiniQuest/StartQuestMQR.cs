@@ -77,9 +77,9 @@ namespace Assets.Resources.Scripts.MiniQuest {
         /// questsMap.ToList() by it, which relies on keys and values enumerating in the same order.
         /// </summary>
         private int getStartQuestNumber () {
-            var questNameList = StartMiniQuestCatalog.instance.questsMap.Values.ToList<IMiniQuest> ();
-            for (var i = 0; i < questNameList.Count; i++) {
-                var quest = questNameList[i];
+            var questList = StartMiniQuestCatalog.instance.questsMap.Values.ToList<IMiniQuest> ();
+            for (var i = 0; i < questList.Count; i++) {
+                var quest = questList[i];
                 if (quest.name == START_QUEST_NAME) {
                     return i;
                 }

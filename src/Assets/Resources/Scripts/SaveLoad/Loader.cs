@@ -135,17 +135,17 @@ namespace Assets.Resources.Scripts.SaveLoad
         private static GameDataFrom213 loadLocalGameData(string fileName, string backupFileName)
         {
             var path = Application.persistentDataPath + Path.DirectorySeparatorChar + fileName;
-            var path213 = Application.persistentDataPath + Path.DirectorySeparatorChar + backupFileName;
+            var backupPath = Application.persistentDataPath + Path.DirectorySeparatorChar + backupFileName;
             GameDataFrom213 gameData;
             if (PrefsControl.getLocalPlayerPrefBool(PrefsEnum.START_DATA_CREATED) &&
-                (File.Exists(path) || File.Exists(path213)))
+                (File.Exists(path) || File.Exists(backupPath)))
             {
                 try
                 {
                     gameData = loadFromMemory(path);
                     try
                     {
-                        File.Copy(path, path213, true);
+                        File.Copy(path, backupPath, true);
                     }
                     catch (System.Exception e) //что бы никак не ломать при проблемах с записью
                     {
@@ -154,7 +154,7 @@ namespace Assets.Resources.Scripts.SaveLoad
                 }
                 catch (System.Exception e)
                 {
-                    gameData = loadFromMemory(path213);
+                    gameData = loadFromMemory(backupPath);
                     MessageControl.showMessageBox("Ошибка",
                         "Возникла ошибка при загрузке данных игры. Некоторые изменения могут быть утеряны. Приносим свои изменения. Мы работаем над этим!");
                     SimpleLogger.Error(e);

@@ -102,15 +102,15 @@ namespace Assets.Resources.Scripts.SaveLoad
         public static void load(GameDataFrom213 gd)
         {
             SimpleLogger.Log(LogType.DEBUG, "Loading game data: \n" + gd.ToString());
-            // Despite its name this flag is true when START_DATA_CREATED is not yet set, meaning a
+            // This flag is true when START_DATA_CREATED is not yet set, meaning a
             // fresh install or a progress drop; it then selects defaults here and an immediate
             // save further down.
-            bool startDataCreated = !PrefsControl.getLocalPlayerPrefBool(PrefsEnum.START_DATA_CREATED);
+            bool startDataMissing = !PrefsControl.getLocalPlayerPrefBool(PrefsEnum.START_DATA_CREATED);
             // Scenarios are built and the score loaded before prefs are touched, so this step does
             // not depend on which pref branch runs below.
             List<Scenario> curScenarios = loadScenariosAndScore(gd.scenarios);
 
-            if (startDataCreated)
+            if (startDataMissing)
             {
                 // A new player starts with 5 ink bottles and a reload time of 45 * 60 = 2700
                 // seconds; setDefaultPrefs stores this same reload value into the TIME_RELOAD
@@ -158,7 +158,7 @@ namespace Assets.Resources.Scripts.SaveLoad
             GameControl.updateScenarios(curScenarios);
             // A new player is saved at once so the default prefs and GUID exist in storage; a
             // returning player instead restores the analytics user id from the save.
-            if (startDataCreated)
+            if (startDataMissing)
             {
                 GameControl.saveGameDataWithCondition();
             }

@@ -15,7 +15,7 @@ namespace Resources.Scripts.GameObjects.InterfaceShortScripts {
 	
 		void Start () {
 			var layoutGroup = this.gameObject.GetComponent<GridLayoutGroup>();
-			var choice = layoutGroup.constraintCount;
+			var columnCount = layoutGroup.constraintCount;
 			RectOffset padding = layoutGroup.padding;
 			var spacing = layoutGroup.spacing;
 			// Sizing follows the canvas named "CanvasMain", not this grid's own parent.
@@ -23,7 +23,7 @@ namespace Resources.Scripts.GameObjects.InterfaceShortScripts {
 			// Splits the canvas width across constraintCount columns after padding and gaps.
 			// Example: width 720, padding 20+20, spacing 10, two columns gives (720-40-10)/2 =
 			// 335.
-			float xKoef = (panelWidth - padding.left - padding.right - spacing.x * (choice - 1)) / choice;
+			float xKoef = (panelWidth - padding.left - padding.right - spacing.x * (columnCount - 1)) / columnCount;
 			// Height keeps the fixed ratio to width: 335 gives about 406.4.
 			float yKoef = xKoef * heighToWidthKoef;
 			layoutGroup.cellSize = new Vector2(xKoef, yKoef);

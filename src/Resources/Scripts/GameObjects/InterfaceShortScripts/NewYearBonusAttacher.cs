@@ -16,13 +16,13 @@ namespace Resources.Scripts.GameObjects.InterfaceShortScripts {
 
 		private IEnumerator attachWhenPrefsLoaded () {
 			while (!SaveLoader.prefsLoaded) yield return null;
-			var transform = GetComponent<Button>();
+			var button = GetComponent<Button>();
 			// Once the bonus flag is saved the button removes itself on every later start.
 			bool receivedBonus = PrefsControl.getPlayerPrefBool(PrefsEnum.GOT_NEWYEAR_BONUS);
 			if (receivedBonus) {
 				Destroy(this.transform.gameObject);
 			} else {
-				transform.onClick.AddListener(showOurCongratilations);
+				button.onClick.AddListener(showOurCongratilations);
 			}
 		}
 

@@ -42,8 +42,8 @@ namespace Assets.Resources.Scripts.MiniQuest.Testing
 
         public void StartRandomQuest()
         {
-            var interactableQuestsKeys = MiniQuestCatalog.instance.questsMap.Values.ToList();
-            var qCount = interactableQuestsKeys.Count;
+            var quests = MiniQuestCatalog.instance.questsMap.Values.ToList();
+            var qCount = quests.Count;
             int currentQId = random.Next(0, qCount);
         }
     }

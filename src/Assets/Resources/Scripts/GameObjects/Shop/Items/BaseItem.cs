@@ -49,9 +49,9 @@ namespace Assets.Resources.Scripts.GameObjects.Shop.Items {
             LayoutElement visualElement = instance.GetComponent<LayoutElement>();
             visualElement.preferredHeight = height;
 
-            RectTransform questInstanceRect = instance.GetComponent<RectTransform>();
-            questInstanceRect.anchoredPosition3D = Vector3.zero;
-            questInstanceRect.localScale = Vector3.one;
+            RectTransform itemRect = instance.GetComponent<RectTransform>();
+            itemRect.anchoredPosition3D = Vector3.zero;
+            itemRect.localScale = Vector3.one;
 
             setText(mainText, secondaryText);
             setCostButton(cost, butSprite);
