@@ -176,8 +176,7 @@ public class AnalyticsClient : MonoBehaviour {
 			ev.parameters = parameters;
 			ev.guid = "_data_not_loaded_";
 			prepareEventParameters(ev);
-			IEnumerator wrapper = sendEventNow(ev);
-			wrapper.MoveNext();
+			sendEventNow(ev).MoveNext();
 		} catch (Exception e) {
 			SimpleLogger.Log(LogType.ERRORS, "Error during sending event." + e);
 		}
@@ -238,8 +237,7 @@ public class AnalyticsClient : MonoBehaviour {
 	}
 
 	private static string convertEventsToJson(Event eventObj){
-		List<Event> eventObjList = new List<Event> { eventObj };
-		return convertEventsToJson(eventObjList);
+		return convertEventsToJson(new List<Event> { eventObj });
 	}
 
 	private static string convertDictToJson(IDictionary<string, string> dictionary) {

@@ -399,8 +399,7 @@ public class InterfaceControl : MonoBehaviour
     {
         try
         {
-            var flag = settingsPanel.GetComponent<Animator>().GetBool("isOpen");
-            return flag;
+            return settingsPanel.GetComponent<Animator>().GetBool("isOpen");
         }
         catch (Exception)
         {
@@ -412,8 +411,7 @@ public class InterfaceControl : MonoBehaviour
     {
         try
         {
-            var flag = scenarioPickerAnimator.GetBool("isOpen");
-            return flag;
+            return scenarioPickerAnimator.GetBool("isOpen");
         }
         catch (Exception)
         {
@@ -425,8 +423,7 @@ public class InterfaceControl : MonoBehaviour
     {
         try
         {
-            var flag = infoAnimator.GetBool("show");
-            return flag;
+            return infoAnimator.GetBool("show");
         }
         catch (Exception)
         {

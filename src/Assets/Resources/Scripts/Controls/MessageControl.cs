@@ -314,8 +314,7 @@ namespace Assets.Resources.Scripts.Controls
         /// </summary>
         public static Color changeAlpfa(Color color, float alpha)
         {
-            Color fin = new Color(color.r, color.g, color.b, alpha);
-            return fin;
+            return new Color(color.r, color.g, color.b, alpha);
         }
 
         /// <summary>

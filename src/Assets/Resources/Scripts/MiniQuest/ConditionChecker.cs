@@ -23,10 +23,9 @@ namespace Assets.Resources.Scripts.MiniQuest
 			{
 				return true;
 			}
-			string verdict = processPredicates(stepsPassed, itemsHave, itemDescriptions, condition);
 			// After replacement "и" is "*" and "или" is "+", so AND is a product and OR a sum; any
 			// positive total counts as true.
-			return evaluateString(verdict) > 0;		
+			return evaluateString(processPredicates(stepsPassed, itemsHave, itemDescriptions, condition)) > 0;		
 		}
 		
 		
@@ -36,8 +35,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 		private static string replaceFirstOccurrence(string Source, string Find, string Replace)
 		{
 			int Place = Source.IndexOf(Find);
-			string result = Source.Remove(Place, Find.Length).Insert(Place, Replace);
-			return result;
+			return Source.Remove(Place, Find.Length).Insert(Place, Replace);
 		}
 		
 		private static string processPredicates(List<int> stepsPassed, List<ChangedItemObj> itemsHave, List<ItemObj> itemDescriptions, string condition)
@@ -169,8 +167,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 			try
 			{
 				Expression expression = new Expression(text);
-				int result = (int)expression.Evaluate();
-				return result;
+				return (int)expression.Evaluate();
 			}
 			catch (Exception e)
 			{

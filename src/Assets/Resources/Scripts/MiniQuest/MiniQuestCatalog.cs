@@ -147,11 +147,7 @@ namespace Assets.Resources.Scripts.MiniQuest
 									MQR.instance.endQuest(QuestEndState.ERROR);
 								});
 						}
-						// Copies to locals so each closure captures this answer's values, not a
-						// shared loop variable.
-						QuestObj localQuest = quest;
-						ChangedItemObj[] localItemsChanged = ans.items;
-						idStepMap[item.id].addAnswer(ans.id, ans.text, ans.condition, actionOnClick(localItemsChanged, goTo, localQuest.itemsDescriptions));
+						idStepMap[item.id].addAnswer(ans.id, ans.text, ans.condition, actionOnClick(ans.items, goTo, quest.itemsDescriptions));
 					}
 				}
 				else

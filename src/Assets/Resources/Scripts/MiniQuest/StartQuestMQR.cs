@@ -334,8 +334,7 @@ namespace Assets.Resources.Scripts.MiniQuest {
 
         private UnityEngine.Events.UnityAction answerClick (Answer answer) {
             return delegate {
-                var answerText = answer.text;
-                determinePlayerIcon (answerText);
+                determinePlayerIcon (answer.text);
             };
         }
 

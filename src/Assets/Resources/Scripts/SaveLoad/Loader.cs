@@ -42,16 +42,13 @@ namespace Assets.Resources.Scripts.SaveLoad
             BinaryFormatter bf = new BinaryFormatter();
             ms.Write(arrBytes, 0, arrBytes.Length);
             ms.Seek(0, SeekOrigin.Begin);
-            GameDataFrom213 data = (GameDataFrom213) bf.Deserialize(ms);
-            return data;
+            return (GameDataFrom213) bf.Deserialize(ms);
         }
 
         private static void LoadSavedGameCallback(SavedGame savedGame, string error)
         {
             if (string.IsNullOrEmpty(error))
             {
-                GameDataFrom213 returnData = null;
-
                 if (savedGame.IsOpen)
                 {
                     GameServices.SavedGames.ReadSavedGameData(savedGame, (game, data, loadingError) =>

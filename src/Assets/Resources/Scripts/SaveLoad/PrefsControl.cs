@@ -56,8 +56,7 @@ namespace Assets.Resources.Scripts.SaveLoad
 
         public static string getPlayerPrefString(PrefsEnum key)
         {
-            var value = tryGetValue(key);
-            return value ?? "false";
+            return tryGetValue(key) ?? "false";
         }
 
         public static int getPlayerPrefInt(PrefsEnum key)

@@ -877,7 +877,7 @@ namespace Assets.Resources.Scripts.SaveLoad
                         var quest = questsWithProgress[j];
                         // Writes only quests with attempts above zero, which matches the loader,
                         // since it stops reading a scenario at the first quest without attempts.
-                        QuestObjFrom213 questObj = new QuestObjFrom213(quest.getId(),
+                        questObjs[j] = new QuestObjFrom213(quest.getId(),
                             quest.getName(),
                             quest.getAttempts(),
                             quest.getIsPassed().ToString(),
@@ -887,7 +887,6 @@ namespace Assets.Resources.Scripts.SaveLoad
                             quest.getBookmark(),
                             quest.getFoundSuccessfulEnds()
                         );
-                        questObjs[j] = questObj;
                     }
 
                     scenarioObj.quests = questObjs;

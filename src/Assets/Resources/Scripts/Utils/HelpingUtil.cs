@@ -46,7 +46,7 @@ namespace Assets.Resources.Scripts.Utils
 
         public static string groupListToString(List<string> list, char separator)
         {
-            return string.Join(separator.ToString(), list.Select(value => (string) value).ToArray());
+            return string.Join(separator.ToString(), list);
         }
 
         public static GameObject findObjectOrLogError(string name, bool logError)

@@ -18,8 +18,7 @@ namespace Assets.Resources.Scripts.Utils
                 throw new Exception("Parent for enter nick panel is null");
             }
 
-            var prefab = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(pathToPrefab), Vector3.zero, Quaternion.identity);
-            var obj = (GameObject) prefab;
+            var obj = (GameObject) UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(pathToPrefab), Vector3.zero, Quaternion.identity);
             // SetParent keeps the world position by default, so anchored position and scale are
             // reset afterwards.
             obj.transform.SetParent(parent.transform);

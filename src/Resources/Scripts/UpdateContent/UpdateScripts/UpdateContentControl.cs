@@ -116,8 +116,7 @@ namespace Resources.Scripts.UpdateContent.UpdateScripts
             // определяем объект для сериализации
             XmlSerializer xmlSerializer = new XmlSerializer(typeof( UpdatesList ), new XmlRootAttribute("root"));
             // десериализуем
-            UpdatesList deserializeObject = xmlSerializer.Deserialize(textReader) as UpdatesList;
-            return deserializeObject;
+            return xmlSerializer.Deserialize(textReader) as UpdatesList;
         }
     }
 }

@@ -29,8 +29,7 @@ namespace Assets.Resources.Scripts.GameObjects.InterfaceShortScripts {
 		public static int getSecondsLeftInt() {
 			try {
 				// Rounds up, so 0.2 seconds left reports as 1.
-				int sec = Mathf.CeilToInt(secondsLeft);
-				return sec;
+				return Mathf.CeilToInt(secondsLeft);
 			}catch(System.Exception e) {
 				SimpleLogger.Error("Error during parsing seconds", e);
 				return Sources.Settings.inkReloadTimeSeconds;
