@@ -33,7 +33,7 @@ namespace Assets.Resources.Scripts.SaveLoad
 
         private static void loadRemoteSave()
         {
-            GameServices.SavedGames.OpenWithAutomaticConflictResolution("QM_SAVE_DATA", LoadSavedGameCallback);
+            GameServices.SavedGames.OpenWithAutomaticConflictResolution(SaveLoader.REMOTE_SAVE_NAME, LoadSavedGameCallback);
         }
 
         private static GameDataFrom213 ByteArrayToDataObject(byte[] arrBytes)

@@ -33,7 +33,7 @@ namespace Assets.Resources.Scripts.SaveLoad {
         public static void tryOpenSave(UnityAction action = null) {
             if (GameServices.IsInitialized()) {
                 if (savedGameObject == null || !savedGameObject.IsOpen) {
-                    GameServices.SavedGames.OpenWithAutomaticConflictResolution("QM_SAVE_DATA",
+                    GameServices.SavedGames.OpenWithAutomaticConflictResolution(SaveLoader.REMOTE_SAVE_NAME,
                     (savedGame, error) => {
                         saveOpenedGame(savedGame, error);
 

@@ -35,7 +35,7 @@ namespace Resources.Scripts.Controls.PushNotifications
                 {
                     // A gift notification must carry the "award" key; if it is missing, the
                     // dictionary throws and the error is logged.
-                    int award = Convert.ToInt32(content.userInfo["award"]);
+                    int award = Convert.ToInt32(content.userInfo[LocalPushNotifControl.CONTENT_AWARD_NAME]);
                     // While loading, the award is stacked to be granted later instead of shown in
                     // a dialog at once.
                     if (InterfaceControl.loading)
