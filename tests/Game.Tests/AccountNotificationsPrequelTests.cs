@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Issue 6: sign-in with cloud save, local notifications, the prequel quest.</summary>
+    /// <summary>Sign-in with cloud save, local notifications, the prequel quest.</summary>
     public class AccountNotificationsPrequelTests
     {
         // A new player skips the tutorial and answers the sign-in offer that follows it.
